@@ -53,6 +53,8 @@ public class AdManager : MonoBehaviour
 
     public static AdManager instance { get; private set; }
 
+    public enum HouseAdType { Evplay = 1 }     // an ad rate: one play episode
+
     private InterstitialAd interAd;
     private BannerView bannerView;
 

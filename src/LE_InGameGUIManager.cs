@@ -40,12 +40,14 @@ public class LE_InGameGUIManager : MonoBehaviour {
 		LevelEditorManager.onEditModeChanged += EditModeChanged;
 		LevelEditorManager.onWaitingForSelectionChanged += WaitingForSelectionChanged;
 		LevelEditorManager.onMultiSelectChanged += OnMultiSelectChanged;
+		LevelEditorManager.onGUIModeChange += ParseGUIModeChange;
 	}
 
 	void OnDestroy() {
 		LevelEditorManager.onEditModeChanged -= EditModeChanged;
 		LevelEditorManager.onWaitingForSelectionChanged -= WaitingForSelectionChanged;
 		LevelEditorManager.onMultiSelectChanged -= OnMultiSelectChanged;
+		LevelEditorManager.onGUIModeChange -= ParseGUIModeChange;
 	}
 
 	public void WaitingForSelectionChanged (bool enteredSelectionMode) {

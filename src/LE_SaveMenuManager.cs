@@ -135,7 +135,7 @@ public class LE_SaveMenuManager : MonoBehaviour {
 
 	public void LoadLevel() {
 		using(System.IO.FileStream fs = System.IO.File.Open(SceneManager.levelFolder + "/" + selectedLevel.levelText.text, System.IO.FileMode.Open)) {
-			Level level = fs.ReadComunityLevel();
+			CommunityLevel level = fs.ReadComunityLevel();
 			
 			level.LoadIntoScene();
 		}

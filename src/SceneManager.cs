@@ -13,7 +13,7 @@ public delegate void MenuChangedDelegate (GameMenus prev, GameMenus next);
 
 [RequireComponent(typeof(AudioSource))]
 public class SceneManager : MonoBehaviour {
-	public const string communityBaseURL = "https://community.example/mobile_contraption";
+	public const string communityBaseURL = "https://levels.example/mobile_contraption";
 		
 	static SceneManager instance;
 	public static GameSettings Settings;
@@ -114,7 +114,7 @@ public class SceneManager : MonoBehaviour {
 				
 				if(value) {
 					if(Settings.RecordingEnabled) Everyplay.StopRecording();
-					AdManager.instance.PlayAd(AdManager.HouseAdType.Evplay);
+					if(AdManager.instance != null) AdManager.instance.PlayAd((int)AdManager.HouseAdType.Evplay);
 					Instance.ClearCogs();
 					Physics2D.gravity = Vector2.zero;
 					Instance.LoadContraption();

@@ -78,7 +78,7 @@ public class Th4_PLevelListManager : MonoBehaviour
             yield return 0;
         }
 
-        scrollingArea.sizeDelta = Vector2.up * Mathf.Max(scrollingArea.parent.rect.size.y, (columnStartingAnchors[0].position.y + 
+        scrollingArea.sizeDelta = Vector2.up * Mathf.Max(((RectTransform)scrollingArea.parent).rect.size.y, (columnStartingAnchors[0].position.y + 
             columnAnchors[0].rect.height * scrollingArea.lossyScale.y * 1.1f - columnAnchors[0].position.y ) / scrollingArea.lossyScale.y);
     }
 

@@ -1,0 +1,6 @@
+public enum BeamState {
+	New,
+	LeftConnected,
+	RightConnected,
+	FullyConnected
+}

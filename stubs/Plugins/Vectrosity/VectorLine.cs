@@ -1,0 +1,39 @@
+/*
+ * Stands in for Vectrosity.VectorLine (a line renderer drawing polylines over the scene).
+ * Plain: it keeps its name, points, material, width, colour and draw transform; nothing is drawn.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Vectrosity
+{
+	public class VectorLine
+	{
+		public string name;
+		public Vector3[] points3;
+		public Material material;
+		public float lineWidth;
+		public Color color = Color.white;
+		/// <summary>The transform whose position, rotation and scale the points are drawn with.</summary>
+		public Transform drawTransform;
+
+		public VectorLine(string name, Vector3[] points, Material material, float width)
+		{
+			this.name = name;
+			points3 = points;
+			this.material = material;
+			lineWidth = width;
+		}
+
+		/// <summary>Picks the camera lines are drawn for (the main one); nothing to set up here.</summary>
+		public static void SetCamera() { }
+
+		public void SetColor(Color color) { this.color = color; }
+
+		/// <summary>Redraws the line from its points through drawTransform; nothing is drawn here.</summary>
+		public void Draw() { }
+
+		/// <summary>Removes the lines' renderings; there are none here.</summary>
+		public static void Destroy(List<VectorLine> lines) { }
+	}
+}

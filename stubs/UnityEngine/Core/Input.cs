@@ -1,0 +1,99 @@
+// Stand-in for UnityEngine.Input, Touch, TouchPhase and TouchScreenKeyboard (never shown). The host sets
+// the mouse and touches between frames; each frame sees a fixed snapshot. Down/Up are true for exactly the
+// one frame after the change; a touch not updated goes Stationary; an Ended/Canceled touch is seen for one
+// frame, then removed.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 rawPosition { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public sealed class Input
+	{
+		internal static Vector3 s_MousePosition;
+		static readonly bool[] s_Held = new bool[3], s_PendingDown = new bool[3], s_PendingUp = new bool[3], s_Down = new bool[3], s_Up = new bool[3];
+		static List<Touch> s_Touches = new List<Touch>();
+		static readonly List<Touch> s_Updates = new List<Touch>();
+
+		public static Vector3 mousePosition { get { return s_MousePosition; } }
+		public static bool mousePresent { get { return true; } }
+		public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && (s_Held[button] || s_Down[button]); }
+		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && s_Down[button]; }
+		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && s_Up[button]; }
+
+		// Fire1 = left button, Fire2 = right, Fire3 = middle.
+		static int Button(string name) { return name == "Fire1" ? 0 : name == "Fire2" ? 1 : name == "Fire3" ? 2 : -1; }
+		public static bool GetButton(string buttonName) { return GetMouseButton(Button(buttonName)); }
+		public static bool GetButtonDown(string buttonName) { return GetMouseButtonDown(Button(buttonName)); }
+		public static bool GetButtonUp(string buttonName) { return GetMouseButtonUp(Button(buttonName)); }
+
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static Touch[] touches { get { return s_Touches.ToArray(); } }
+		public static int touchCount { get { return s_Touches.Count; } }
+		public static Touch GetTouch(int index) { return s_Touches[index]; }
+
+		internal static void SetMouseButton(int b, bool down)
+		{
+			if (b < 0 || b > 2 || s_Held[b] == down) return;
+			s_Held[b] = down;
+			if (down) s_PendingDown[b] = true; else s_PendingUp[b] = true;
+		}
+
+		internal static void SetTouch(int fingerId, TouchPhase phase, Vector2 pos)
+		{
+			var n = new Touch { fingerId = fingerId, phase = phase, position = pos, rawPosition = pos, tapCount = 1 };
+			int i = s_Updates.FindIndex(t => t.fingerId == fingerId);
+			if (i < 0) { s_Updates.Add(n); return; }
+			// A finger that began since the last frame still begins in it, wherever it moved to.
+			if (s_Updates[i].phase == TouchPhase.Began && (phase == TouchPhase.Moved || phase == TouchPhase.Stationary)) n.phase = TouchPhase.Began;
+			s_Updates[i] = n;
+		}
+
+		internal static void NextFrame()
+		{
+			for (int b = 0; b < 3; b++)
+			{
+				s_Down[b] = s_PendingDown[b]; s_Up[b] = s_PendingUp[b];
+				s_PendingDown[b] = s_PendingUp[b] = false;
+			}
+			var next = new List<Touch>();
+			foreach (Touch t in s_Touches)
+			{
+				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled || s_Updates.Exists(u => u.fingerId == t.fingerId)) continue;
+				Touch s = t;
+				s.phase = TouchPhase.Stationary;
+				s.deltaPosition = Vector2.zero;
+				s.deltaTime = Time.unscaledDeltaTime;
+				next.Add(s);
+			}
+			foreach (Touch u in s_Updates)
+			{
+				Touch n = u;
+				int old = s_Touches.FindIndex(t => t.fingerId == u.fingerId);
+				n.deltaPosition = old >= 0 && n.phase != TouchPhase.Began ? u.position - s_Touches[old].position : Vector2.zero;
+				n.deltaTime = Time.unscaledDeltaTime;
+				int i = next.FindIndex(t => t.fingerId == u.fingerId);
+				if (i >= 0) next[i] = n; else next.Add(n);
+			}
+			s_Updates.Clear();
+			s_Touches = next;
+		}
+	}
+
+	public sealed class TouchScreenKeyboard
+	{
+		public static bool visible { get { return false; } }
+	}
+}
