@@ -45,7 +45,7 @@ public static partial class Scenes
 		foreach (GameObject c in canvases) c.SetActive(true);
 		th4Object.SetActive(true);
 
-		OldGui(th, sm);
+		OldGui(th);
 		Go("UIManager").AddComponent<UIManager>();
 		Go("MainGameManager").AddComponent<MainGameManager>();
 	}
@@ -147,6 +147,7 @@ public static partial class Scenes
 		RectTransform root = UiOff("CampaignCanvas");
 		canvases.Add(root.gameObject);
 		th4.campaignMenuCanvas = CanvasOn(root, false);
+		root.gameObject.AddComponent<Th4_CampaignMenuManager>();
 		Btn(root, "Back", 0, .9f, .1f, 1, th4, "OpenMainMenu");
 		for (int i = 0; i < count; i++)
 		{
@@ -252,7 +253,7 @@ public static partial class Scenes
 	}
 
 	// ---- the older screens: sprites in front of their own camera, IMGUI buttons on their bounds
-	static void OldGui(ThemeContainer th, SceneManager sm)
+	static void OldGui(ThemeContainer th)
 	{
 		GameObject camObject = Off("GUICamera");
 		camObject.transform.position = new Vector3(100, 0, -10);

@@ -28,10 +28,7 @@ public static class Program
 			else if (args[i] == "--scene" && i + 1 < args.Length) scene = int.Parse(args[++i]);
 			else file = args[i];
 		}
-		EngineHost.PersistentDataPath = data;
-		EngineHost.SceneLoader = Scenes.Build;
-		EngineHost.LoadScene(scene);
-		EngineHost.Step();
+		Start(data, scene);
 		using (TextReader input = file == null ? Console.In : new StreamReader(file))
 		{
 			string line;
@@ -52,7 +49,17 @@ public static class Program
 		return 0;
 	}
 
-	static void Run(string line)
+	// Loads scene N with DIR as persistentDataPath and runs one frame, so every Start has run.
+	public static void Start(string data, int scene)
+	{
+		EngineHost.PersistentDataPath = data;
+		EngineHost.SceneLoader = Scenes.Build;
+		EngineHost.LoadScene(scene);
+		EngineHost.Step();
+	}
+
+	// Runs one command line.
+	public static void Run(string line)
 	{
 		int sp = line.IndexOf(' ');
 		string cmd = sp < 0 ? line : line.Substring(0, sp), rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
@@ -167,11 +174,10 @@ public static class Program
 	}
 
 	// The object a path starts from: null for a static member, else the first live component of the type.
-	static object Target(Type t, string first)
+	static object Target(Type t, string[] members, bool methodFirst)
 	{
-		string name = first.Split('[')[0];
-		bool method = t.GetMethods(All).Any(x => x.Name == name) && !t.GetMember(name, All).Any(x => x is FieldInfo || x is PropertyInfo);
-		if (method ? t.GetMethods(All).Where(x => x.Name == name).All(x => x.IsStatic) : IsStatic(Member(t, name))) return null;
+		string name = members[0].Split('[')[0];
+		if (methodFirst ? t.GetMethods(All).Where(x => x.Name == name).All(x => x.IsStatic) : IsStatic(Member(t, name))) return null;
 		Object o = typeof(Object).IsAssignableFrom(t) ? Object.FindObjectOfType(t) : null;
 		if (o == null) throw new Exception("no live " + t.Name);
 		return o;
@@ -196,7 +202,7 @@ public static class Program
 	{
 		string[] m;
 		Type t = Root(path, out m);
-		object o = Target(t, m[0]);
+		object o = Target(t, m, false);
 		foreach (string seg in m) { o = Step(o, t, seg); t = o == null ? null : o.GetType(); }
 		return o;
 	}
@@ -205,13 +211,13 @@ public static class Program
 	{
 		string[] m;
 		Type t = Root(path, out m);
-		SetIn(Target(t, m[0]), t, m, 0, value);
+		SetIn(Target(t, m, false), t, m, 0, value);
 	}
 	// Sets the last member; value types on the way (e.g. position.x) are written back up the path.
 	static void SetIn(object o, Type t, string[] m, int i, string value)
 	{
 		if (m[i].Contains("[") && i == m.Length - 1) throw new Exception("can't set an indexed element");
-		MemberInfo mem = Member(o == null ? t : o.GetType(), m[i]);
+		MemberInfo mem = Member(o == null ? t : o.GetType(), m[i].Split('[')[0]);
 		if (i == m.Length - 1) { Write(o, mem, Convert(value, TypeOf(mem))); return; }
 		object child = Step(o, t, m[i]);
 		if (child == null) throw new Exception(m[i] + " is null");
@@ -223,11 +229,12 @@ public static class Program
 	{
 		string[] m;
 		Type t = Root(path, out m);
-		object o = Target(t, m[0]);
+		object o = Target(t, m, m.Length == 1);
 		for (int i = 0; i < m.Length - 1; i++) { o = Step(o, t, m[i]); t = o.GetType(); }
 		string name = m[m.Length - 1];
 		List<string> args = Tokens(argText);
-		foreach (MethodInfo mi in (o == null ? t : o.GetType()).GetMethods(All).Where(x => x.Name == name && (o != null || x.IsStatic)))
+		foreach (MethodInfo mi in (o == null ? t : o.GetType()).GetMethods(All).Where(x => x.Name == name && (o != null || x.IsStatic))
+			.OrderBy(x => x.GetParameters().Count(p => p.ParameterType == typeof(string))))   // typed overloads first
 		{
 			ParameterInfo[] ps = mi.GetParameters();
 			List<string> use = ps.Length == 1 && ps[0].ParameterType == typeof(string) && args.Count > 1 ? new List<string> { argText } : args;

@@ -402,7 +402,7 @@ public static partial class Scenes
 	}
 	static LevelContainer Level(int number, Vector2 start, Vector2 startScale, Vector2 end, Vector2 endScale, PropData[] props, ToolType[] cogs, Vector3[] positions)
 	{
-		var l = Go("Level " + number).AddComponent<LevelContainer>();
+		var l = Go("Campaign level " + number).AddComponent<LevelContainer>();
 		l.props = props.ToList();
 		l.startZonePosition = start;
 		l.startZoneScale = startScale;
