@@ -227,7 +227,7 @@ public class AnchorHintBehaviour : MonoBehaviour {
 			temp_v3 = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			temp_v3.z = 0;
 			col = SceneManager.Instance.GetColliderAtPos(temp_v3);
-			SetStateAndPossitionBasedOnSelection(col);
+			if (col != null) SetStateAndPossitionBasedOnSelection(col);
 			break;
 		}
 	}

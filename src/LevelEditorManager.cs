@@ -252,9 +252,7 @@ public class LevelEditorManager : MonoBehaviour {
 
 	void RefreshLevelNames() {
 		string folder = SceneManager.levelFolder;
-		personalLevelNames = Directory.Exists(folder)
-			? Directory.GetFiles(folder).Select(f => f.Substring(folder.Length + 1)).OrderBy(n => n, System.StringComparer.Ordinal).ToList()
-			: new List<string>();
+		personalLevelNames = Directory.GetFiles(folder).Select(f => f.Substring(folder.Length + 1)).OrderBy(n => n, System.StringComparer.Ordinal).ToList();
 	}
 
 	// A prop of that shape in the middle of the view, built as CommunityLevel.LoadIntoScene builds
@@ -282,8 +280,6 @@ public class LevelEditorManager : MonoBehaviour {
 			Debug.LogWarning("A level needs a name to be saved");
 			return;
 		}
-		Directory.CreateDirectory(SceneManager.levelFolder);
-		Directory.CreateDirectory(SceneManager.levelThumbnailFolder);
 		CommunityLevel level = CommunityLevel.CreateFromScene();
 		using(FileStream fs = new FileStream(SceneManager.levelFolder + "/" + levelName, FileMode.Create, FileAccess.Write))
 			level.WriteToStream(fs);

@@ -26,6 +26,7 @@ public class ProceduralGeometry {
 			float u = (verticies[i].x + 1) * .5f;
 			float v = (verticies[i].y + 1) * .5f;
 			uv[i] = new Vector2(u, v);
+			verticies[i] *= radius;
 		}
 
 		for (int i = 0; i + 2 < steps; i++) {

@@ -332,6 +332,8 @@ public class SceneManager : MonoBehaviour {
 			levelFolder = Application.persistentDataPath + "/Clevels";
 		if(levelThumbnailFolder == string.Empty)
 			levelThumbnailFolder = Application.persistentDataPath + "/LevelThumbnails";
+		Directory.CreateDirectory(levelFolder);
+		Directory.CreateDirectory(levelThumbnailFolder);
 		
 		// Now we can initialize class members
 		instance = this;

@@ -525,6 +525,8 @@ public class ShapeEditorManager : MonoBehaviour
         componendBlockIDs.Clear();
 		VectorLine.Destroy(contour);
 		contour.Clear();
+		if (onCompListChanged != null)
+			onCompListChanged();
 	}
 	
 	void ComponentListGUI()

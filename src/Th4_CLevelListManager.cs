@@ -278,7 +278,7 @@ public class Th4_CLevelListManager : MonoBehaviour
     {
         if (buttons != null && scrollRect.verticalScrollbar.value < 0.2f && buttons.Count % batchSize == 0)
         {
-            StartCoroutine(FetchComunityLevels(sortOrder, buttons.Count - 1));     
+            StartCoroutine(FetchComunityLevels(sortOrder, buttons.Count));     
         }   
     }
 

@@ -90,6 +90,14 @@ public static partial class Scenes
 		editor.shapeCaptureCam = capture;
 		editor.comboHolder = combo;
 		editorObject.SetActive(true);
+		// The bar the editor makes for the base shapes (aGUIHorizontalButtonBar): the blocks along the top.
+		Transform bar = Object.FindObjectOfType<aGUIHorizontalButtonBar>().transform;
+		for (int i = 0; i < editor.buildingBlocks.Count; i++)
+		{
+			GameObject block = Go(editor.buildingBlocks[i].name, bar, -6 + 2 * i, 4.5f);
+			block.AddComponent<MeshFilter>().sharedMesh = editor.buildingBlocks[i];
+			block.AddComponent<MeshRenderer>().sharedMaterial = Mat();
+		}
 
 		RectTransform root = UiOff("SE_InGameGUI");
 		CanvasOn(root, true);

@@ -131,6 +131,7 @@ public static partial class Scenes
 		th4.mainMenuCampaignButtonAnimator = campaign.gameObject.AddComponent<Animator>();
 		Button community = Btn(root, "Community", .3f, .42f, .7f, .52f, th4, "OpenCommunityMenu");
 		community.gameObject.AddComponent<AnchorCloner>().RemoteRefference = (RectTransform)campaign.transform;
+		campaign.GetComponentInChildren<Text>(true).resizeTextForBestFit = true;
 		community.GetComponentInChildren<Text>(true).gameObject.AddComponent<TextFontSizeCopyer>().refferenceText = campaign.GetComponentInChildren<Text>(true);
 		Button editor = Btn(root, "Level editor", .3f, .29f, .7f, .39f, th4, "LoadScene", 1);
 		var cloner = editor.gameObject.AddComponent<AAnchorCloner>();

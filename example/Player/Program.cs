@@ -119,7 +119,8 @@ public static class Program
 				Console.WriteLine(g.name + "\t" + (g.activeInHierarchy ? "active" : "inactive") + "\t" + g.transform.position);
 	}
 
-	// ---- types and member paths: Type.member[.member...], a member may be indexed: name[i]
+	// ---- types and member paths: Type.member[.member...], a member may be indexed: name[i]; Type[i]
+	//      at the start is the i-th live component of the type (by default the first)
 	static Dictionary<string, Type> s_Types;
 	static Type FindType(string name)
 	{
@@ -135,14 +136,17 @@ public static class Program
 		return s_Types.TryGetValue(name, out r) ? r : null;
 	}
 
-	// Splits "A.b[2].c" into the leading type and the member segments.
+	static int s_Index;
+	// Splits "A.b[2].c" into the leading type and the member segments (and Type[i]'s i).
 	static Type Root(string path, out string[] members)
 	{
 		string[] seg = path.Split('.');
 		for (int k = seg.Length - 1; k >= 1; k--)
 		{
-			Type t = FindType(string.Join(".", seg, 0, k));
-			if (t != null) { members = seg.Skip(k).ToArray(); return t; }
+			string head = string.Join(".", seg, 0, k);
+			int b = head.EndsWith("]") ? head.IndexOf('[') : -1;
+			Type t = FindType(b < 0 ? head : head.Substring(0, b));
+			if (t != null) { members = seg.Skip(k).ToArray(); s_Index = b < 0 ? 0 : int.Parse(head.Substring(b + 1, head.Length - b - 2)); return t; }
 		}
 		throw new Exception("no type in " + path);
 	}
@@ -178,7 +182,7 @@ public static class Program
 	{
 		string name = members[0].Split('[')[0];
 		if (methodFirst ? t.GetMethods(All).Where(x => x.Name == name).All(x => x.IsStatic) : IsStatic(Member(t, name))) return null;
-		Object o = typeof(Object).IsAssignableFrom(t) ? Object.FindObjectOfType(t) : null;
+		Object o = typeof(Object).IsAssignableFrom(t) ? Object.FindObjectsOfType(t).Skip(s_Index).FirstOrDefault() : null;
 		if (o == null) throw new Exception("no live " + t.Name);
 		return o;
 	}

@@ -1,18 +1,20 @@
 /*
  * Stands in for the Math3D geometry helper library (a static class of line, segment and triangle
  * tests). Written from the game's calls: real geometry, in world units, on Vector3 (Vector2
- * arguments convert implicitly). Sums are done in double so nearly parallel lines stay exact.
+ * arguments convert implicitly) except PointToSegmentDistance, which works in the plane as the 2D
+ * game does. Sums are done in double so nearly parallel lines stay exact.
  */
 using UnityEngine;
 
 public static class Math3D
 {
-	/// <summary>Distance from point to the segment a-b (to a when the segment has no length).</summary>
-	public static float PointToSegmentDistance(Vector3 point, Vector3 a, Vector3 b)
+	/// <summary>Distance in the plane from point to the segment a-b (to a when the segment has no
+	/// length); depth is left out, as props lie in front of the cogs.</summary>
+	public static float PointToSegmentDistance(Vector2 point, Vector2 a, Vector2 b)
 	{
-		Vector3 ab = b - a;
-		float len2 = Vector3.Dot(ab, ab);
-		float t = len2 > 0f ? Mathf.Clamp01(Vector3.Dot(point - a, ab) / len2) : 0f;
+		Vector2 ab = b - a;
+		float len2 = Vector2.Dot(ab, ab);
+		float t = len2 > 0f ? Mathf.Clamp01(Vector2.Dot(point - a, ab) / len2) : 0f;
 		return (point - (a + ab * t)).magnitude;
 	}
 
@@ -33,14 +35,12 @@ public static class Math3D
 		return along > Vector3.Dot(ab, ab) ? 2 : 0;
 	}
 
-	/// <summary>True when segments a1-a2 and b1-b2 meet at a point (parallel segments never cross).</summary>
+	/// <summary>True when the closest points of the two lines lie on both segments a1-a2 and b1-b2:
+	/// segments that cross, seen along the depth axis (parallel segments never cross).</summary>
 	public static bool AreLineSegmentsCrossing(Vector3 a1, Vector3 a2, Vector3 b1, Vector3 b2)
 	{
 		double s, t;
-		if (!LineParameters(a1, a2 - a1, b1, b2 - b1, out s, out t) || s < 0 || s > 1 || t < 0 || t > 1)
-			return false;
-		Vector3 pa = a1 + (a2 - a1) * (float)s, pb = b1 + (b2 - b1) * (float)t;
-		return (pa - pb).magnitude <= 1e-5f * (1f + Mathf.Max(pa.magnitude, (a2 - a1).magnitude));
+		return LineParameters(a1, a2 - a1, b1, b2 - b1, out s, out t) && s >= 0 && s <= 1 && t >= 0 && t <= 1;
 	}
 
 	/// <summary>The two points, one on each line, where the lines come closest. False for parallel

@@ -4,7 +4,7 @@
  * part with its file name and content type, any other value a plain field holding its ToString(),
  * text in UTF-8), then starts the response with BeginGetResponse and returns the request: callers
  * poll HaveResponse and then call GetResponse(), which under Mono returns the response already
- * received.
+ * received. When no server can be reached, HaveResponse stays false and the caller's wait times out.
  */
 using System;
 using System.Collections.Generic;
@@ -37,9 +37,13 @@ public static class FormUpload
 		request.ContentType = "multipart/form-data; boundary=" + boundary;
 		request.UserAgent = userAgent;
 		request.ContentLength = body.Length;
-		using (Stream requestStream = request.GetRequestStream())
-			requestStream.Write(body, 0, body.Length);
-		request.BeginGetResponse(null, null);
+		try
+		{
+			using (Stream requestStream = request.GetRequestStream())
+				requestStream.Write(body, 0, body.Length);
+			request.BeginGetResponse(null, null);
+		}
+		catch (WebException) { }   // no server: HaveResponse stays false, so the caller's wait times out
 		return request;
 	}
 

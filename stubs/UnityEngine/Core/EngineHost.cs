@@ -111,7 +111,8 @@ namespace UnityEngine
 			RefreshTree(go);
 		}
 
-		public static void Pause(bool paused) { SendAll("OnApplicationPause", paused); }
+		// Paused, the prefs are written too, as Unity's mobile players do when sent to the background.
+		public static void Pause(bool paused) { SendAll("OnApplicationPause", paused); if (paused) PlayerPrefs.Save(); }
 		public static void Quit()
 		{
 			SendAll("OnApplicationQuit");

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Input, Touch, TouchPhase and TouchScreenKeyboard (never shown). The host sets
 // the mouse and touches between frames; each frame sees a fixed snapshot. Down/Up are true for exactly the
 // one frame after the change; a touch not updated goes Stationary; an Ended/Canceled touch is seen for one
-// frame, then removed.
+// frame, then removed. On Android/iPhone the first touch also moves the mouse and its left button.
 using System;
 using System.Collections.Generic;
 
@@ -89,6 +89,12 @@ namespace UnityEngine
 			}
 			s_Updates.Clear();
 			s_Touches = next;
+			// On a touch device the mouse follows the first touch (Unity's simulateMouseWithTouches).
+			RuntimePlatform p = Application.platform;
+			if (next.Count == 0 || (p != RuntimePlatform.Android && p != RuntimePlatform.IPhonePlayer)) return;
+			s_MousePosition = next[0].position;
+			if (next[0].phase == TouchPhase.Began) s_Down[0] = s_Held[0] = true;
+			else if (next[0].phase == TouchPhase.Ended || next[0].phase == TouchPhase.Canceled) { s_Up[0] = true; s_Held[0] = false; }
 		}
 	}
 
