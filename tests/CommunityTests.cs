@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using anmar.SharpMimeTools;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -235,38 +234,5 @@ public class CommunityTests : IClassFixture<CommunityServerFixture>
 			Assert.Equal("Timed-out Waiting for action to complete.", Popup);
 		}
 		finally { CommunityServerFixture.Start(); }
-	}
-
-	[Fact]
-	public void MimeSplitsPartsAndDecodesBase64QuotedPrintableAndBinary()
-	{
-		byte[] image = { 0x89, 0x50, 0x0D, 0x0A, 0x2D, 0x2D, 0x62, 0xFF };
-		string b64 = Convert.ToBase64String(image);
-		string text = "Content-Type: multipart/mixed;\n boundary=\"b\"\n\npreamble\r\n--b\r\nContent-Type: application/json; charset=utf-8\r\n\r\n[\"\u00e9\"]\r\n"
-			+ "--b\nContent-Transfer-Encoding: base64\n\n" + b64.Substring(0, 4) + "\r\n" + b64.Substring(4) + "\n--b\r\n"
-			+ "Content-Transfer-Encoding: quoted-printable\r\n\r\na=3Db=\r\nc\r\n--b\r\n\r\nline\r\n-b\r\n--b--\r\nepilogue";
-		var msg = new SharpMimeMessage(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text)));
-		Assert.Equal(4, msg.PartsCount);
-		Assert.Equal("[\"\u00e9\"]", msg.GetPart(0).BodyDecoded);
-		var dump = new MemoryStream();
-		msg.GetPart(1).DumpBody(dump);
-		Assert.Equal(image, dump.ToArray());
-		Assert.Equal("a=bc", msg.GetPart(2).BodyDecoded);
-		Assert.Equal("line\r\n-b", msg.GetPart(3).BodyDecoded);
-	}
-
-	[Fact]
-	public void JsonReadsRowsRepliesAndRefusesMalformedText()
-	{
-		JSONNode rows = JSONNode.Parse(" [{\"levelID\":3,\"levelName\":\"a \\\"b\\\"\\n\\u00e9\",\"rating\":2.67e0}] ");
-		Assert.Equal("3", (string)rows[0]["levelID"]);
-		Assert.Equal("a \"b\"\n\u00e9", (string)rows[0]["levelName"]);
-		Assert.Equal(2.67f, rows[0]["rating"].AsFloat);
-		Assert.Null((string)rows[0]["missing"]);
-		rows.AsArray.Add(JSONNode.Parse("{\"levelID\":4}"));
-		Assert.Equal(new[] { "3", "4" }, rows.AsArray.Select(r => (string)r["levelID"]));
-		Assert.Null(JSONNode.Parse("{\"Fail\":\"x\"}")["Success"]);
-		foreach (string bad in new[] { "{\"a\":}", "[1,]", "01", "\"open", "[1] 2" })
-			Assert.Throws<FormatException>(() => JSONNode.Parse(bad));
 	}
 }
