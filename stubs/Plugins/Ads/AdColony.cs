@@ -4,7 +4,7 @@
  */
 using UnityEngine;
 
-public enum ADCVideoZoneType { None, Interstitial, V4VC }
+public enum ADCVideoZoneType { }
 
 public static class AdColony
 {

@@ -20,7 +20,6 @@ namespace SimpleJSON
 		/// <summary>The text of a string, number, true/false or null; empty for arrays and objects.</summary>
 		public virtual string Value { get { return ""; } }
 		public JSONArray AsArray { get { return this as JSONArray; } }
-		public JSONClass AsObject { get { return this as JSONClass; } }
 		public float AsFloat
 		{
 			get { float v; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0f; }

@@ -1,6 +1,6 @@
 /*
  * Stands in for Vectrosity.VectorLine (a line renderer drawing polylines over the scene).
- * Plain: it keeps its name, points, material, width, colour and draw transform; nothing is drawn.
+ * Plain: it keeps its draw transform; nothing is drawn.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,26 +9,15 @@ namespace Vectrosity
 {
 	public class VectorLine
 	{
-		public string name;
-		public Vector3[] points3;
-		public Material material;
-		public float lineWidth;
-		public Color color = Color.white;
 		/// <summary>The transform whose position, rotation and scale the points are drawn with.</summary>
 		public Transform drawTransform;
 
-		public VectorLine(string name, Vector3[] points, Material material, float width)
-		{
-			this.name = name;
-			points3 = points;
-			this.material = material;
-			lineWidth = width;
-		}
+		public VectorLine(string name, Vector3[] points, Material material, float width) { }
 
 		/// <summary>Picks the camera lines are drawn for (the main one); nothing to set up here.</summary>
 		public static void SetCamera() { }
 
-		public void SetColor(Color color) { this.color = color; }
+		public void SetColor(Color color) { }
 
 		/// <summary>Redraws the line from its points through drawTransform; nothing is drawn here.</summary>
 		public void Draw() { }

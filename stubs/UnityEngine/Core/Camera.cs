@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Depth = 3, Nothing = 4 }
 
 	public sealed class Camera : Behaviour
 	{
@@ -16,12 +16,8 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
-		public Color backgroundColor { get; set; }
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public int cullingMask { get; set; } = -1;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 
@@ -36,8 +32,6 @@ namespace UnityEngine
 				return s_Enabled.Find(c => c.CompareTag("MainCamera")) ?? (s_Enabled.Count > 0 ? s_Enabled[0] : null);
 			}
 		}
-		public static Camera[] allCameras { get { s_Enabled.RemoveAll(c => c == null); return s_Enabled.ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		int TargetWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		int TargetHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
@@ -45,8 +39,6 @@ namespace UnityEngine
 		public int pixelWidth { get { return (int)pixelRect.width; } }
 		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect { get { return m_Aspect > 0 ? m_Aspect : pixelRect.width / pixelRect.height; } set { m_Aspect = value; } }
-		public void ResetAspect() { m_Aspect = -1; }
-		public void Render() { }
 
 		// Half extents of the view at distance z in front of the camera.
 		Vector2 HalfView(float z)

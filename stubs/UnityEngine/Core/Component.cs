@@ -14,7 +14,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject != null ? m_GameObject.m_Transform : null; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
 		internal override string GetName() { return m_GameObject != null ? m_GameObject.m_Name : base.GetName(); }
 		internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.m_Name = value; else base.SetName(value); }
@@ -23,20 +22,9 @@ namespace UnityEngine
 		// Called by AddComponent only (not for clones), before Awake.
 		internal virtual void OnAddComponent() { }
 
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
-		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
-		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 
 		// Unity 4's shortcut properties.
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -90,15 +78,11 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { StopWhere(c => c.m_Method == methodName); }
-		public void StopCoroutine(IEnumerator routine) { StopWhere(c => c.m_Routine == routine); }
-		public void StopCoroutine(Coroutine routine) { StopWhere(c => c == routine); }
 		public void StopAllCoroutines() { StopWhere(c => true); }
 		void StopWhere(Predicate<Coroutine> match)
 		{
 			if (m_Coroutines == null) return;
 			foreach (Coroutine c in m_Coroutines.ToArray()) if (match(c)) CoroutineRunner.Stop(c);
 		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -82,15 +82,14 @@ namespace UnityEngine
 				}
 		}
 
-		// Destroys the scene (all but DontDestroyOnLoad objects and prefabs) and builds scene n.
+		// Destroys the scene (all but prefabs) and builds scene n.
 		public static void LoadScene(int n)
 		{
 			foreach (GameObject g in s_Objects.ToArray())
-				if (g.IsLive && g.m_Transform.m_Parent is null && !g.m_DontDestroy) DestroyGameObject(g);
+				if (g.IsLive && g.m_Transform.m_Parent is null) DestroyGameObject(g);
 			s_Objects.RemoveAll(g => g.m_Destroyed);
 			s_DestroyQueue.RemoveAll(e => e.Key == null);
 			Application.s_LoadedLevel = n;
-			Time.s_LevelLoadTime = Time.time;
 			if (SceneLoader != null) SceneLoader(n);
 			foreach (AsyncOperation op in s_PendingOps) op.isDone = true;
 			s_PendingOps.Clear();

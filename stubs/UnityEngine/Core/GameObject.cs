@@ -8,9 +8,8 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal readonly List<Component> m_Components = new List<Component>();
 		[NonSerialized] internal Transform m_Transform;
-		[NonSerialized] internal bool m_ActiveSelf = true, m_Asset, m_DontDestroy;
+		[NonSerialized] internal bool m_ActiveSelf = true, m_Asset;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			m_Name = name;
@@ -31,10 +30,8 @@ namespace UnityEngine
 		internal bool IsLive { get { return !m_Asset && !m_Destroyed; } }
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy
@@ -63,8 +60,7 @@ namespace UnityEngine
 				return m_Transform;
 			}
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
+				if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			if (componentType.IsAbstract || !typeof(Component).IsAssignableFrom(componentType))
 			{
 				Debug.LogError("AddComponent: '" + componentType.Name + "' is not a concrete Component type");
@@ -89,12 +85,6 @@ namespace UnityEngine
 			foreach (Component c in m_Components) if (c is T) return (T)(object)c;
 			return default(T);
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components) if (c.GetType().Name == type || c.GetType().FullName == type) return c;
-			return null;
-		}
-		public Component[] GetComponents(Type type) { return m_Components.FindAll(type.IsInstanceOfType).ToArray(); }
 		public T[] GetComponents<T>()
 		{
 			var r = new List<T>();
@@ -117,57 +107,15 @@ namespace UnityEngine
 				if (Walk(t.m_GameObject, into, includeInactive, firstOnly)) return true;
 			return false;
 		}
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			var r = new List<T>();
 			Collect(r, includeInactive, true);
 			return r.Count > 0 ? r[0] : default(T);
 		}
-		public Component GetComponentInChildren(Type type) { return Array.Find(GetComponentsInChildren<Component>(), type.IsInstanceOfType); }
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			var r = new List<T>();
-			Collect(r, includeInactive, false);
-			return r.ToArray();
-		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return Array.FindAll(GetComponentsInChildren<Component>(includeInactive), type.IsInstanceOfType);
-		}
-		public T GetComponentInParent<T>()
-		{
-			if (!activeInHierarchy) return default(T);
-			for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
-			{
-				T c = t.m_GameObject.GetComponent<T>();
-				if (c != null) return c;
-			}
-			return default(T);
-		}
-		public Component GetComponentInParent(Type type)
-		{
-			if (!activeInHierarchy) return null;
-			for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
-			{
-				Component c = t.m_GameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var r = new List<T>();
-			for (Transform t = m_Transform; !(t is null); t = t.m_Parent)
-				if (includeInactive || t.m_GameObject.activeInHierarchy) r.AddRange(t.m_GameObject.GetComponents<T>());
-			return r.ToArray();
-		}
 
 		// Unity 4's shortcut properties.
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
-		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 	}
 }

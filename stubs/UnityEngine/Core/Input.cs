@@ -13,10 +13,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -28,7 +24,6 @@ namespace UnityEngine
 		static readonly List<Touch> s_Updates = new List<Touch>();
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
-		public static bool mousePresent { get { return true; } }
 		public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && (s_Held[button] || s_Down[button]); }
 		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && s_Down[button]; }
 		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && s_Up[button]; }
@@ -37,12 +32,8 @@ namespace UnityEngine
 		static int Button(string name) { return name == "Fire1" ? 0 : name == "Fire2" ? 1 : name == "Fire3" ? 2 : -1; }
 		public static bool GetButton(string buttonName) { return GetMouseButton(Button(buttonName)); }
 		public static bool GetButtonDown(string buttonName) { return GetMouseButtonDown(Button(buttonName)); }
-		public static bool GetButtonUp(string buttonName) { return GetMouseButtonUp(Button(buttonName)); }
 
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static Touch[] touches { get { return s_Touches.ToArray(); } }
-		public static int touchCount { get { return s_Touches.Count; } }
-		public static Touch GetTouch(int index) { return s_Touches[index]; }
 
 		internal static void SetMouseButton(int b, bool down)
 		{
@@ -53,7 +44,7 @@ namespace UnityEngine
 
 		internal static void SetTouch(int fingerId, TouchPhase phase, Vector2 pos)
 		{
-			var n = new Touch { fingerId = fingerId, phase = phase, position = pos, rawPosition = pos, tapCount = 1 };
+			var n = new Touch { fingerId = fingerId, phase = phase, position = pos };
 			int i = s_Updates.FindIndex(t => t.fingerId == fingerId);
 			if (i < 0) { s_Updates.Add(n); return; }
 			// A finger that began since the last frame still begins in it, wherever it moved to.
@@ -74,18 +65,12 @@ namespace UnityEngine
 				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled || s_Updates.Exists(u => u.fingerId == t.fingerId)) continue;
 				Touch s = t;
 				s.phase = TouchPhase.Stationary;
-				s.deltaPosition = Vector2.zero;
-				s.deltaTime = Time.unscaledDeltaTime;
 				next.Add(s);
 			}
 			foreach (Touch u in s_Updates)
 			{
-				Touch n = u;
-				int old = s_Touches.FindIndex(t => t.fingerId == u.fingerId);
-				n.deltaPosition = old >= 0 && n.phase != TouchPhase.Began ? u.position - s_Touches[old].position : Vector2.zero;
-				n.deltaTime = Time.unscaledDeltaTime;
 				int i = next.FindIndex(t => t.fingerId == u.fingerId);
-				if (i >= 0) next[i] = n; else next.Add(n);
+				if (i >= 0) next[i] = u; else next.Add(u);
 			}
 			s_Updates.Clear();
 			s_Touches = next;

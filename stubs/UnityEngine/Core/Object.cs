@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Object: identity, "a destroyed object equals null", Instantiate (whole
-// hierarchy, references remapped), Destroy / DestroyImmediate, FindObjectOfType(s), DontDestroyOnLoad.
+// hierarchy, references remapped), Destroy / DestroyImmediate, FindObjectOfType(s).
 //
 // How Instantiate copies a component (scripts and engine components alike):
 // - a new instance of the same type is made by its constructor (so field initializers run), then
@@ -42,7 +42,6 @@ namespace UnityEngine
 		internal virtual string GetName() { return m_Name; }
 		internal virtual void SetName(string value) { m_Name = value; }
 
-		public int GetInstanceID() { return m_InstanceID; }
 		public override int GetHashCode() { return m_InstanceID; }
 		public override bool Equals(object other)
 		{
@@ -59,10 +58,8 @@ namespace UnityEngine
 		}
 		public static bool operator ==(Object x, Object y) { return Compare(x, y); }
 		public static bool operator !=(Object x, Object y) { return !Compare(x, y); }
-		public static implicit operator bool(Object exists) { return !Compare(exists, null); }
 
 		// ---- Instantiate
-		public static Object Instantiate(Object original) { return Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
 
@@ -193,12 +190,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (obj != null) EngineHost.QueueDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineHost.DestroyNow(obj); }
-		public static void DontDestroyOnLoad(Object target)
-		{
-			GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
-			if (go != null) go.transform.root.gameObject.m_DontDestroy = true;
-		}
 
 		// ---- Find (live, active objects only)
 		public static Object[] FindObjectsOfType(Type type)

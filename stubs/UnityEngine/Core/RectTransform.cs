@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.RectTransform: anchors, pivot, anchoredPosition, sizeDelta and offsets, with
+// Stand-in for UnityEngine.RectTransform: anchors, sizeDelta and offsets (over a pivot and anchored position), with
 // rect and local position computed from the parent's rect as Unity does. A root Canvas's RectTransform
 // is driven by the screen: rect (-w/2,-h/2,w,h) over Canvas.scaleFactor, scaled by it. Screen Space
 // Overlay puts it at the screen centre (world units = pixels), Screen Space Camera at planeDistance in
@@ -9,8 +9,6 @@ namespace UnityEngine
 {
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis { Horizontal, Vertical }
-
 		internal Vector2 m_AnchorMin = new Vector2(.5f, .5f), m_AnchorMax = new Vector2(.5f, .5f), m_Pivot = new Vector2(.5f, .5f);
 		internal Vector2 m_AnchoredPosition, m_SizeDelta = new Vector2(100, 100);
 
@@ -18,8 +16,6 @@ namespace UnityEngine
 
 		public Vector2 anchorMin { get { Sync(); return m_AnchorMin; } set { m_AnchorMin = value; } }
 		public Vector2 anchorMax { get { Sync(); return m_AnchorMax; } set { m_AnchorMax = value; } }
-		public Vector2 pivot { get { Sync(); return m_Pivot; } set { m_Pivot = value; } }
-		public Vector2 anchoredPosition { get { Sync(); return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
 		public Vector2 sizeDelta { get { Sync(); return m_SizeDelta; } set { m_SizeDelta = value; } }
 		public Vector2 offsetMin
 		{
@@ -72,27 +68,6 @@ namespace UnityEngine
 			Vector2 r = AnchorReference();
 			m_AnchoredPosition = new Vector2(v.x - r.x, v.y - r.y);
 			m_LocalPosition.z = v.z;
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Rect pr = ParentRect;
-			if (axis == Axis.Horizontal) m_SizeDelta.x = size - pr.width * (m_AnchorMax.x - m_AnchorMin.x);
-			else m_SizeDelta.y = size - pr.height * (m_AnchorMax.y - m_AnchorMin.y);
-		}
-		// Bottom-left, top-left, top-right, bottom-right.
-		public void GetLocalCorners(Vector3[] fourCornersArray)
-		{
-			Rect r = rect;
-			fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0);
-			fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0);
-			fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0);
-			fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0);
-		}
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			GetLocalCorners(fourCornersArray);
-			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
 		}
 
 		// A root canvas (no RectTransform parent, a Canvas not in World Space) takes the screen's size.

@@ -23,7 +23,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return GetLocalPosition(); } set { SetLocalPosition(value); } }
 		public Quaternion localRotation { get { Sync(); return m_LocalRotation; } set { m_LocalRotation = value; } }
 		public Vector3 localScale { get { Sync(); return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -36,8 +35,6 @@ namespace UnityEngine
 			set { localRotation = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		// Unity's lossy scale: the diagonal of inverse(world rotation) * world rotation-scale matrix.
 		public Vector3 lossyScale
@@ -59,25 +56,16 @@ namespace UnityEngine
 			Vector3 v = localPosition + localRotation * Mul(localScale, position);
 			return m_Parent is null ? v : m_Parent.TransformPoint(v);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 v = m_Parent is null ? position : m_Parent.InverseTransformPoint(position);
 			return Div(Quaternion.Inverse(localRotation) * (v - localPosition), localScale);
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformVector(Vector3 vector)
 		{
 			Vector3 v = localRotation * Mul(localScale, vector);
 			return m_Parent is null ? v : m_Parent.TransformVector(v);
 		}
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			Vector3 v = m_Parent is null ? vector : m_Parent.InverseTransformVector(vector);
-			return Div(Quaternion.Inverse(localRotation) * v, localScale);
-		}
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
 		static Matrix4x4 Columns(Vector3 x, Vector3 y, Vector3 z, Vector3 t)
 		{
@@ -89,14 +77,9 @@ namespace UnityEngine
 			return m;
 		}
 		public Matrix4x4 localToWorldMatrix { get { return Columns(TransformVector(Vector3.right), TransformVector(Vector3.up), TransformVector(Vector3.forward), position); } }
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get { return Columns(InverseTransformVector(Vector3.right), InverseTransformVector(Vector3.up), InverseTransformVector(Vector3.forward), InverseTransformPoint(Vector3.zero)); }
-		}
 
 		// ---- hierarchy
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform parent) { SetParent(parent, true); }
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
 			if (parent is null ? m_Parent is null : ReferenceEquals(parent, m_Parent)) return;
@@ -124,22 +107,6 @@ namespace UnityEngine
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int index) { return m_Children[index]; }
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; !(t is null); t = t.m_Parent) if (t == parent) return true;
-			return false;
-		}
-		// A child by name, or a path of names separated by '/'.
-		public Transform Find(string name)
-		{
-			Transform t = this;
-			foreach (string part in name.Split('/'))
-			{
-				t = t.m_Children.Find(c => c.name == part);
-				if (t is null) return null;
-			}
-			return t;
-		}
 
 		// AddComponent of a UI component (or RectTransform) swaps this plain Transform for a RectTransform.
 		internal void ReplaceWithRectTransform()

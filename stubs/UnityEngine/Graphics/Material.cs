@@ -14,22 +14,17 @@ namespace UnityEngine
 			if (!found.TryGetValue(name, out s) || s == null) found[name] = s = new Shader { name = name };
 			return s;
 		}
-		public bool isSupported { get { return true; } }
 	}
 
 	public class Material : Object
 	{
-		public Shader shader;
 		public Color color = Color.white;
 		public Texture mainTexture;
-		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
-		public int renderQueue = 2000;
 
-		public Material(Shader shader) { this.shader = shader; }
+		public Material(Shader shader) { }
 		public Material(Material source)
 		{
-			shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name;
-			mainTextureOffset = source.mainTextureOffset; mainTextureScale = source.mainTextureScale; renderQueue = source.renderQueue;
+			color = source.color; mainTexture = source.mainTexture; name = source.name;
 		}
 	}
 }

@@ -24,8 +24,7 @@ namespace UnityEngine
 			return new Mesh { m_Vertices = m_Vertices, m_Normals = m_Normals, m_UV = m_UV, m_SubMeshes = m_SubMeshes, m_Bounds = m_Bounds, name = name };
 		}
 
-		public int vertexCount { get { return m_Vertices.Length; } }
-		public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
+		public Bounds bounds { get { return m_Bounds; } }
 
 		// Resizing the vertex array resizes every other non-empty vertex channel too.
 		public Vector3[] vertices
@@ -44,7 +43,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { SetChannel(ref m_Normals, value, "normals"); } }
 		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { SetChannel(ref m_UV, value, "uv"); } }
 
 		void SetChannel<T>(ref T[] channel, T[] value, string what)
@@ -93,8 +91,6 @@ namespace UnityEngine
 			return (int[])m_SubMeshes[submesh].Clone();
 		}
 
-		public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
-
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (submesh < 0 || submesh >= m_SubMeshes.Length) { Debug.LogError("Failed setting triangles. Submesh index is out of bounds."); return; }
@@ -112,14 +108,6 @@ namespace UnityEngine
 			foreach (int i in t) if (i < 0 || i >= m_Vertices.Length) ok = false;
 			if (!ok) Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices.");
 			return ok;
-		}
-
-		public void Clear() { Clear(true); }
-		public void Clear(bool keepVertexLayout)
-		{
-			m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_UV = new Vector2[0];
-			m_SubMeshes = new[] { new int[0] };
-			m_Bounds = new Bounds();
 		}
 
 		public void RecalculateBounds()
@@ -144,12 +132,7 @@ namespace UnityEngine
 			m_Normals = n;
 		}
 
-		public void MarkDynamic() { }
-		public void Optimize() { }
-		public void UploadMeshData(bool markNoLogerReadable) { }
-
 		public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
 		{
 			List<Vector3> verts = new List<Vector3>(), norms = new List<Vector3>();

@@ -7,11 +7,8 @@ namespace UnityEngine
 		[SerializeField] Material m_Material;
 		[System.NonSerialized] bool m_MaterialIsInstance;
 		public int sortingOrder;
-		public int sortingLayerID;
-		public string sortingLayerName = "Default";
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 
 		public Material sharedMaterial { get { return m_Material; } set { m_Material = value; m_MaterialIsInstance = false; } }
 		// The first read makes this renderer its own copy of the shared material, as Unity does.
@@ -26,9 +23,7 @@ namespace UnityEngine
 				}
 				return m_Material;
 			}
-			set { m_Material = value; m_MaterialIsInstance = true; }
 		}
-		public Material[] sharedMaterials { get { return m_Material == null ? new Material[0] : new[] { m_Material }; } set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; } }
 
 		// Bounds of what is drawn, in local space; false when there is nothing.
 		internal virtual bool GetLocalBounds(out Bounds local) { local = new Bounds(); return false; }

@@ -1,18 +1,12 @@
 // Engine stand-in: UnityEngine.Sprite (a rect of a texture with a pivot; bounds in units of pixelsPerUnit).
 namespace UnityEngine
 {
-	public enum SpriteMeshType { FullRect, Tight }
-
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Rect textureRect { get { return rect; } }
-		public Vector2 textureRectOffset { get { return Vector2.zero; } }
 		public Vector2 pivot { get; private set; } // in pixels from the rect's bottom-left, as Unity gives it
 		public float pixelsPerUnit { get; private set; }
-		public bool packed { get { return false; } }
-		public Vector4 border { get { return Vector4.zero; } }
 
 		// Local bounds: the rect in units, placed so the pivot is at the origin (0.2 deep, as Unity's sprites are).
 		public Bounds bounds
@@ -29,7 +23,7 @@ namespace UnityEngine
 
 		// pivot is normalised (0..1 of the rect), as in Unity.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
 			if (texture != null && (rect.xMin < 0 || rect.yMin < 0 || rect.xMax > texture.width || rect.yMax > texture.height))
 			{

@@ -6,14 +6,14 @@ namespace UnityEngine
 {
 	public sealed class GUILayoutOption
 	{
-		internal enum Type { fixedWidth, fixedHeight, minWidth, maxWidth, minHeight, maxHeight, stretchWidth, stretchHeight }
+		internal enum Type { fixedWidth, fixedHeight }
 		internal readonly Type type;
 		internal readonly float value;
 		internal GUILayoutOption(Type type, float value) { this.type = type; this.value = value; }
 	}
 
-	// Each group stacks its entries without gaps (controls are 20 px high unless a Height option or
-	// fixedHeight says otherwise); stretching entries share the space the others leave.
+	// Each group stacks its entries without gaps (controls are 20 px high unless a Height option says
+	// otherwise); stretching entries share the space the others leave.
 	public class GUILayoutUtility
 	{
 		internal class Entry
@@ -29,12 +29,6 @@ namespace UnityEngine
 					{
 						case GUILayoutOption.Type.fixedWidth: w = o.value; sw = false; break;
 						case GUILayoutOption.Type.fixedHeight: h = o.value; sh = false; break;
-						case GUILayoutOption.Type.minWidth: w = Mathf.Max(w, o.value); break;
-						case GUILayoutOption.Type.maxWidth: w = Mathf.Min(w, o.value); break;
-						case GUILayoutOption.Type.minHeight: h = Mathf.Max(h, o.value); break;
-						case GUILayoutOption.Type.maxHeight: h = Mathf.Min(h, o.value); break;
-						case GUILayoutOption.Type.stretchWidth: sw = o.value != 0f; break;
-						case GUILayoutOption.Type.stretchHeight: sh = o.value != 0f; break;
 					}
 			}
 		}
@@ -105,22 +99,15 @@ namespace UnityEngine
 			return g;
 		}
 		internal static void EndGroup() { if (s_Stack.Count > 0) s_Stack.Pop(); }
-		internal static Rect DoSpace(float pixels, bool flexible)
-		{
-			bool hz = Current.horizontal;
-			Entry e = Next(new Entry { w = hz ? pixels : 0f, h = hz ? 0f : pixels, sw = flexible && hz, sh = flexible && !hz });
-			return s_LastRect = s_Layout ? new Rect(0f, 0f, 1f, 1f) : e.rect;
-		}
 
 		public static Rect GetRect(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
 		{
 			Vector2 size = (style ?? GUIStyle.none).CalcSize(content);
 			return GetRect(size.x, size.y, style, options);
 		}
-		public static Rect GetRect(float width, float height, params GUILayoutOption[] options) { return GetRect(width, height, GUIStyle.none, options); }
 		public static Rect GetRect(float width, float height, GUIStyle style, params GUILayoutOption[] options)
 		{
-			Entry e = new Entry { w = width, h = height, sw = style == null || (style.stretchWidth && style.fixedWidth == 0f), sh = style != null && style.stretchHeight && style.fixedHeight == 0f };
+			Entry e = new Entry { w = width, h = height, sw = style == null || style.fixedWidth == 0f };
 			e.Apply(options);
 			e = Next(e);
 			return s_LastRect = s_Layout ? new Rect(0f, 0f, 1f, 1f) : e.rect;
@@ -175,39 +162,15 @@ namespace UnityEngine
 	public class GUILayout
 	{
 		static GUIContent C(string text) { return new GUIContent(text); }
-		static GUIContent C(Texture image) { return new GUIContent(image); }
 		static Rect R(GUIContent content, GUIStyle style, GUILayoutOption[] options) { return GUILayoutUtility.GetRect(content, style, options); }
 
-		public static void Label(string text, params GUILayoutOption[] options) { R(C(text), GUI.skin.label, options); }
-		public static void Label(Texture image, params GUILayoutOption[] options) { R(C(image), GUI.skin.label, options); }
-		public static void Label(GUIContent content, params GUILayoutOption[] options) { R(content, GUI.skin.label, options); }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { R(C(text), style, options); }
-		public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { R(C(image), style, options); }
-		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { R(content, style, options); }
-		public static void Box(string text, params GUILayoutOption[] options) { R(C(text), GUI.skin.box, options); }
-		public static void Box(Texture image, params GUILayoutOption[] options) { R(C(image), GUI.skin.box, options); }
-		public static void Box(GUIContent content, params GUILayoutOption[] options) { R(content, GUI.skin.box, options); }
 		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { R(C(text), style, options); }
-		public static void Box(Texture image, GUIStyle style, params GUILayoutOption[] options) { R(C(image), style, options); }
-		public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { R(content, style, options); }
 
 		public static bool Button(string text, params GUILayoutOption[] options) { return Button(C(text), GUI.skin.button, options); }
-		public static bool Button(Texture image, params GUILayoutOption[] options) { return Button(C(image), GUI.skin.button, options); }
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return Button(content, GUI.skin.button, options); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return Button(C(text), style, options); }
-		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) { return Button(C(image), style, options); }
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoButton(R(content, style, options), content); }
 
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return Toggle(value, C(text), GUI.skin.toggle, options); }
-		public static bool Toggle(bool value, Texture image, params GUILayoutOption[] options) { return Toggle(value, C(image), GUI.skin.toggle, options); }
-		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return Toggle(value, content, GUI.skin.toggle, options); }
-		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return Toggle(value, C(text), style, options); }
-		public static bool Toggle(bool value, Texture image, GUIStyle style, params GUILayoutOption[] options) { return Toggle(value, C(image), style, options); }
-		public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoToggle(R(content, style, options), value, content); }
-
 		public static string TextField(string text, params GUILayoutOption[] options) { return TextField(text, -1, GUI.skin.textField, options); }
-		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return TextField(text, maxLength, GUI.skin.textField, options); }
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return TextField(text, -1, style, options); }
 		public static string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoTextField(R(C(text), style, options), text, maxLength); }
 
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
@@ -215,33 +178,17 @@ namespace UnityEngine
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb, params GUILayoutOption[] options)
 		{ return GUI.DoSlider(GUILayoutUtility.GetRect(100f, 20f, slider, options), value, leftValue, rightValue); }
 
-		public static void Space(float pixels) { GUILayoutUtility.DoSpace(pixels, false); }
-		public static void FlexibleSpace() { GUILayoutUtility.DoSpace(0f, true); }
-
 		public static void BeginArea(Rect screenRect) { GUILayoutUtility.BeginArea(screenRect); }
-		public static void BeginArea(Rect screenRect, string text) { GUILayoutUtility.BeginArea(screenRect); }
-		public static void BeginArea(Rect screenRect, Texture image) { GUILayoutUtility.BeginArea(screenRect); }
-		public static void BeginArea(Rect screenRect, GUIContent content) { GUILayoutUtility.BeginArea(screenRect); }
-		public static void BeginArea(Rect screenRect, GUIStyle style) { GUILayoutUtility.BeginArea(screenRect); }
-		public static void BeginArea(Rect screenRect, string text, GUIStyle style) { GUILayoutUtility.BeginArea(screenRect); }
-		public static void BeginArea(Rect screenRect, GUIContent content, GUIStyle style) { GUILayoutUtility.BeginArea(screenRect); }
 		public static void EndArea() { GUILayoutUtility.EndArea(); }
 
 		public static void BeginHorizontal(params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(true, false, options); }
-		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(true, false, options); }
-		public static void BeginHorizontal(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(true, false, options); }
 		public static void EndHorizontal() { GUILayoutUtility.EndGroup(); }
 		public static void BeginVertical(params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(false, false, options); }
-		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(false, false, options); }
-		public static void BeginVertical(string text, GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(false, false, options); }
 		public static void EndVertical() { GUILayoutUtility.EndGroup(); }
 
 		// A scroll view: a vertical group shown through its rect, offset by the (clamped) position.
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return DoScrollView(scrollPosition, options); }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style) { return DoScrollView(scrollPosition, null); }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) { return DoScrollView(scrollPosition, options); }
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options) { return DoScrollView(scrollPosition, options); }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { return DoScrollView(scrollPosition, options); }
 		static Vector2 DoScrollView(Vector2 pos, GUILayoutOption[] options)
 		{
 			GUILayoutUtility.Group g = GUILayoutUtility.BeginGroup(false, true, options);
@@ -253,11 +200,5 @@ namespace UnityEngine
 
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(GUILayoutOption.Type.fixedWidth, width); }
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.Type.fixedHeight, height); }
-		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.Type.minWidth, minWidth); }
-		public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.Type.maxWidth, maxWidth); }
-		public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(GUILayoutOption.Type.minHeight, minHeight); }
-		public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(GUILayoutOption.Type.maxHeight, maxHeight); }
-		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(GUILayoutOption.Type.stretchWidth, expand ? 1f : 0f); }
-		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(GUILayoutOption.Type.stretchHeight, expand ? 1f : 0f); }
 	}
 }

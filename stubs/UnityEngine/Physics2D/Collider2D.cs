@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.Collider2D, BoxCollider2D, CircleCollider2D and PolygonCollider2D (no simulation; real shapes for bounds and OverlapPoint).
+// Engine stand-in: UnityEngine.Collider2D, BoxCollider2D, CircleCollider2D and PolygonCollider2D (no simulation; real shapes for OverlapPoint).
 using System;
 
 namespace UnityEngine
@@ -18,7 +18,6 @@ namespace UnityEngine
 		}
 		internal abstract void FitTo(Sprite sprite);
 		internal abstract bool ContainsWorld(Vector2 p);
-		internal abstract Bounds WorldBounds();
 
 		internal Vector2 ToLocal(Vector2 p)
 		{
@@ -26,22 +25,8 @@ namespace UnityEngine
 			return new Vector2(l.x, l.y) - offset;
 		}
 
-		public Rigidbody2D attachedRigidbody
-		{
-			get
-			{
-				for (Transform t = transform; t != null; t = t.parent)
-				{
-					Rigidbody2D rb = t.GetComponent<Rigidbody2D>();
-					if (rb != null) return rb;
-				}
-				return null;
-			}
-		}
-
-		// A disabled collider, or one on an inactive object, is not in the physics world: no bounds, nothing overlaps it.
+		// A disabled collider, or one on an inactive object, is not in the physics world: nothing overlaps it.
 		bool InWorld { get { return enabled && gameObject.activeInHierarchy; } }
-		public Bounds bounds { get { return InWorld ? WorldBounds() : new Bounds(); } }
 		public bool OverlapPoint(Vector2 point) { return InWorld && ContainsWorld(point); }
 	}
 
@@ -51,7 +36,6 @@ namespace UnityEngine
 		public Vector2 center { get { return offset; } set { offset = value; } }
 
 		internal override void FitTo(Sprite s) { size = s != null ? (Vector2)s.bounds.size : Vector2.one; }
-		internal override Bounds WorldBounds() { return Renderer.TransformBounds(new Bounds(offset, size), transform.localToWorldMatrix); }
 		internal override bool ContainsWorld(Vector2 p)
 		{
 			Vector2 d = ToLocal(p);
@@ -62,13 +46,11 @@ namespace UnityEngine
 	public sealed class CircleCollider2D : Collider2D
 	{
 		public float radius = 0.5f;
-		public Vector2 center { get { return offset; } set { offset = value; } }
 
 		internal override void FitTo(Sprite s) { radius = s != null ? Mathf.Max(s.bounds.extents.x, s.bounds.extents.y) : 0.5f; }
 
 		// A circle stays a circle under any scale: its radius grows with the larger of the x and y scales.
 		float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
-		internal override Bounds WorldBounds() { float d = 2 * WorldRadius; return new Bounds(transform.TransformPoint(offset), new Vector3(d, d, 0f)); }
 		internal override bool ContainsWorld(Vector2 p) { return (p - (Vector2)transform.TransformPoint(offset)).magnitude <= WorldRadius; }
 	}
 
@@ -88,7 +70,6 @@ namespace UnityEngine
 				m_Paths = p;
 			}
 		}
-		public Vector2[] points { get { return pathCount > 0 ? GetPath(0) : new Vector2[0]; } set { pathCount = 1; SetPath(0, value); } }
 		public Vector2[] GetPath(int index) { return (Vector2[])m_Paths[index].Clone(); }
 		public void SetPath(int index, Vector2[] points)
 		{
@@ -97,7 +78,6 @@ namespace UnityEngine
 			p[index] = (Vector2[])points.Clone();
 			m_Paths = p;
 		}
-		public int GetTotalPointCount() { int n = 0; foreach (Vector2[] p in m_Paths) n += p.Length; return n; }
 
 		// Unity's default shape: the sprite's outline (here its rectangle), or a pentagon.
 		internal override void FitTo(Sprite s)
@@ -114,20 +94,6 @@ namespace UnityEngine
 				for (int i = 0; i < 5; i++) p[i] = new Vector2(-Mathf.Sin(i * 2 * Mathf.PI / 5), Mathf.Cos(i * 2 * Mathf.PI / 5)) * 0.5f;
 			}
 			m_Paths = new[] { p };
-		}
-
-		internal override Bounds WorldBounds()
-		{
-			Matrix4x4 m = transform.localToWorldMatrix;
-			Bounds b = new Bounds(transform.position, Vector3.zero);
-			bool any = false;
-			foreach (Vector2[] path in m_Paths)
-				foreach (Vector2 v in path)
-				{
-					Vector3 w = m.MultiplyPoint3x4(v + offset);
-					if (any) b.Encapsulate(w); else { b = new Bounds(w, Vector3.zero); any = true; }
-				}
-			return b;
 		}
 
 		// Even-odd rule over every path: disjoint paths are separate shapes, a path inside another is a hole.

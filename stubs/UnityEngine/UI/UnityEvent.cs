@@ -7,10 +7,8 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-	public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
-	public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
+	public enum PersistentListenerMode { EventDefined, Void, Int, String, Bool }
 
 	// One inspector wiring: a target object, a method name and (for the fixed modes) its argument.
 	[Serializable]
@@ -19,18 +17,14 @@ namespace UnityEngine.Events
 		public Object target;
 		public string methodName;
 		public PersistentListenerMode mode;
-		public Object objectArgument;
 		public int intArgument;
-		public float floatArgument;
 		public string stringArgument;
 		public bool boolArgument;
-		public UnityEventCallState callState = UnityEventCallState.RuntimeOnly;
 
 		internal void Invoke(object[] eventArgs)
 		{
-			if (callState == UnityEventCallState.Off || target == null || string.IsNullOrEmpty(methodName)) return;
-			object fixedArg = mode == PersistentListenerMode.Object ? objectArgument : mode == PersistentListenerMode.Int ? intArgument
-				: mode == PersistentListenerMode.Float ? floatArgument : mode == PersistentListenerMode.String ? stringArgument
+			if (target == null || string.IsNullOrEmpty(methodName)) return;
+			object fixedArg = mode == PersistentListenerMode.Int ? intArgument : mode == PersistentListenerMode.String ? stringArgument
 				: mode == PersistentListenerMode.Bool ? (object)boolArgument : null;
 			int want = mode == PersistentListenerMode.EventDefined ? eventArgs.Length : mode == PersistentListenerMode.Void ? 0 : 1;
 			for (Type t = target.GetType(); t != null; t = t.BaseType)
@@ -61,11 +55,6 @@ namespace UnityEngine.Events
 		List<Delegate> Calls { get { return m_Calls ?? (m_Calls = new List<Delegate>()); } }
 		protected void AddCall(Delegate d) { if (d != null) Calls.Add(d); }
 		protected void RemoveCall(Delegate d) { Calls.RemoveAll(x => x.Equals(d)); }
-		public void RemoveAllListeners() { Calls.Clear(); }
-		public int GetPersistentEventCount() { return Persistent.Count; }
-		public Object GetPersistentTarget(int index) { return Persistent[index].target; }
-		public string GetPersistentMethodName(int index) { return Persistent[index].methodName; }
-		public void SetPersistentListenerState(int index, UnityEventCallState state) { Persistent[index].callState = state; }
 		internal void AddPersistentCall(PersistentCall call) { Persistent.Add(call); }
 
 		// Persistent (inspector) calls first, then the listeners added in code, as Unity does.
@@ -82,7 +71,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 		public void Invoke() { InvokeAll(); }
 	}
 
