@@ -4,7 +4,6 @@
  * ad is ever ready; Initialize reports the platform through a DeviceInfoEditor, and each action
  * logs one line.
  */
-using UnityEngine;
 
 namespace UnityEngine.Advertisements
 {

@@ -5,14 +5,13 @@
  * into a null string. Leaf values keep their text: Value of 4.5 is "4.5", of "abc" is abc.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 
 namespace SimpleJSON
 {
-	public abstract class JSONNode : IEnumerable<JSONNode>
+	public abstract class JSONNode
 	{
 		public virtual JSONNode this[string key] { get { return null; } }
 		public virtual JSONNode this[int index] { get { return null; } }
@@ -29,34 +28,8 @@ namespace SimpleJSON
 			get { double v; return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? (int)v : 0; }
 		}
 		public virtual IEnumerator<JSONNode> GetEnumerator() { yield break; }
-		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
 		public static implicit operator string(JSONNode node) { return node == null ? null : node.Value; }
-
-		/// <summary>The node as JSON text.</summary>
-		public override string ToString() { StringBuilder sb = new StringBuilder(); Write(sb); return sb.ToString(); }
-		internal abstract void Write(StringBuilder sb);
-
-		internal static void WriteString(StringBuilder sb, string s)
-		{
-			sb.Append('"');
-			foreach (char c in s)
-			{
-				switch (c)
-				{
-				case '"': sb.Append("\\\""); break;
-				case '\\': sb.Append("\\\\"); break;
-				case '\n': sb.Append("\\n"); break;
-				case '\r': sb.Append("\\r"); break;
-				case '\t': sb.Append("\\t"); break;
-				default:
-					if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
-					else sb.Append(c);
-					break;
-				}
-			}
-			sb.Append('"');
-		}
 
 		/// <summary>Parses one JSON value (surrounding white space allowed); throws FormatException on
 		/// malformed text.</summary>
@@ -131,13 +104,13 @@ namespace SimpleJSON
 				}
 			}
 			if (c == '"')
-				return new JSONData(ParseString(s, ref pos), true);
+				return new JSONData(ParseString(s, ref pos));
 			foreach (string word in new[] { "true", "false", "null" })
 			{
 				if (string.CompareOrdinal(s, pos, word, 0, word.Length) == 0)
 				{
 					pos += word.Length;
-					return new JSONData(word, false);
+					return new JSONData(word);
 				}
 			}
 			int start = pos;
@@ -152,7 +125,7 @@ namespace SimpleJSON
 				if (pos < s.Length && (s[pos] == '+' || s[pos] == '-')) pos++;
 				if (Digits(s, ref pos) == 0) throw Error(s, pos);
 			}
-			return new JSONData(s.Substring(start, pos - start), false);
+			return new JSONData(s.Substring(start, pos - start));
 		}
 
 		static int Digits(string s, ref int pos)
@@ -201,14 +174,8 @@ namespace SimpleJSON
 	public class JSONData : JSONNode
 	{
 		readonly string value;
-		readonly bool isString;
-		public JSONData(string value, bool isString) { this.value = value; this.isString = isString; }
+		public JSONData(string value) { this.value = value; }
 		public override string Value { get { return value; } }
-		internal override void Write(StringBuilder sb)
-		{
-			if (isString) WriteString(sb, value);
-			else sb.Append(value);
-		}
 	}
 
 	public class JSONArray : JSONNode
@@ -218,19 +185,9 @@ namespace SimpleJSON
 		public override int Count { get { return items.Count; } }
 		public void Add(JSONNode item) { items.Add(item); }
 		public override IEnumerator<JSONNode> GetEnumerator() { return items.GetEnumerator(); }
-		internal override void Write(StringBuilder sb)
-		{
-			sb.Append('[');
-			for (int i = 0; i < items.Count; i++)
-			{
-				if (i > 0) sb.Append(',');
-				if (items[i] == null) sb.Append("null"); else items[i].Write(sb);
-			}
-			sb.Append(']');
-		}
 	}
 
-	/// <summary>A JSON object; keys keep their order. Enumerating gives the values.</summary>
+	/// <summary>A JSON object; keys keep their order.</summary>
 	public class JSONClass : JSONNode
 	{
 		readonly List<string> keys = new List<string>();
@@ -243,20 +200,6 @@ namespace SimpleJSON
 		{
 			if (!values.ContainsKey(key)) keys.Add(key);
 			values[key] = item;
-		}
-		public override IEnumerator<JSONNode> GetEnumerator() { foreach (string k in keys) yield return values[k]; }
-		internal override void Write(StringBuilder sb)
-		{
-			sb.Append('{');
-			for (int i = 0; i < keys.Count; i++)
-			{
-				if (i > 0) sb.Append(',');
-				WriteString(sb, keys[i]);
-				sb.Append(':');
-				JSONNode n = values[keys[i]];
-				if (n == null) sb.Append("null"); else n.Write(sb);
-			}
-			sb.Append('}');
 		}
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Camera: nothing is drawn; the screen/viewport/world conversions are real
 // (orthographic, or perspective by field of view). Camera.main is the first enabled camera tagged
 // "MainCamera", else the first enabled camera.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -2,7 +2,6 @@
 // the mouse and touches between frames; each frame sees a fixed snapshot. Down/Up are true for exactly the
 // one frame after the change; a touch not updated goes Stationary; an Ended/Canceled touch is seen for one
 // frame, then removed. On Android/iPhone the first touch also moves the mouse and its left button.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine

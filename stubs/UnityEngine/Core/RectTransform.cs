@@ -3,7 +3,6 @@
 // is driven by the screen: rect (-w/2,-h/2,w,h) over Canvas.scaleFactor, scaled by it. Screen Space
 // Overlay puts it at the screen centre (world units = pixels), Screen Space Camera at planeDistance in
 // front of its camera, scaled to the camera's view.
-using System;
 
 namespace UnityEngine
 {

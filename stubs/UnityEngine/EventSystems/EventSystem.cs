@@ -1,5 +1,4 @@
 // Engine stand-in: UnityEngine.EventSystems (UIBehaviour, EventSystem, event data, pointer handler interfaces; no raycasting).
-using UnityEngine;
 
 namespace UnityEngine.EventSystems
 {

@@ -33,7 +33,6 @@ namespace UnityEngine
 			if (isKey) return GUI.enabled && GUIUtility.keyboardControl == controlID ? type : EventType.Ignore;
 			return type;
 		}
-		public override string ToString() { return "Event:" + type; }
 	}
 
 	public class GUIUtility
@@ -197,7 +196,6 @@ namespace UnityEngine
 			string t = content == null ? "" : content.text;
 			return new Vector2(fixedWidth > 0f ? fixedWidth : 7f * t.Length, 20f);
 		}
-		public override string ToString() { return "GUIStyle '" + name + "'"; }
 	}
 
 	[Serializable]

@@ -1,5 +1,4 @@
 // Engine stand-in: UnityEngine GUILayout, GUILayoutOption, GUILayoutUtility: a two-pass layout (measured in the Layout event, then reused) like Unity's.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
