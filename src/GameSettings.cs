@@ -25,35 +25,26 @@ public class GameSettings {
 
 	public bool RecordingEnabled {
 		get { return recordingEnabled; }
-		set {
-			if(value != recordingEnabled) {
-				recordingEnabled = value;
-				PlayerPrefs.SetInt(RecordingKey, value ? 1 : 0);
-				if(onRecordingEnabledChange != null) onRecordingEnabledChange();
-			}
-		}
+		set { Store(ref recordingEnabled, value, RecordingKey, onRecordingEnabledChange); }
 	}
 
 	public bool SoundEnabled {
 		get { return soundEnabled; }
-		set {
-			if(value != soundEnabled) {
-				soundEnabled = value;
-				PlayerPrefs.SetInt(SoundKey, value ? 1 : 0);
-				if(onSoundEnabledChange != null) onSoundEnabledChange();
-			}
-		}
+		set { Store(ref soundEnabled, value, SoundKey, onSoundEnabledChange); }
 	}
 
 	public bool MusicEnabled {
 		get { return musicEnabled; }
-		set {
-			if(value != musicEnabled) {
-				musicEnabled = value;
-				PlayerPrefs.SetInt(MusicKey, value ? 1 : 0);
-				ApplyMusic();
-				if(onMusicEnabledChange != null) onMusicEnabledChange();
-			}
+		set { Store(ref musicEnabled, value, MusicKey, onMusicEnabledChange, ApplyMusic); }
+	}
+
+	// Stores a changed setting, applies it, then announces it.
+	static void Store(ref bool setting, bool value, string key, System.Action onChange, System.Action apply = null) {
+		if(value != setting) {
+			setting = value;
+			PlayerPrefs.SetInt(key, value ? 1 : 0);
+			if(apply != null) apply();
+			if(onChange != null) onChange();
 		}
 	}
 
