@@ -326,7 +326,7 @@ public class GUIManager : MonoBehaviour {
 							ActiveToolButton = ToolButtons.Beam;
 							break;
 						case TouchingWhat.Position:
-							newBrush = dropDownItems[i].transform.GetChild(0).GetComponent<SpriteRenderer>().sprite == moveSprite ? ToolType.Delete : ToolType.Move;
+							newBrush = dropDownItems[i].transform.GetChild(0).GetComponent<SpriteRenderer>().sprite == moveSprite ? ToolType.Move : ToolType.Delete;
 							selectedPositioningTool = newBrush;
 							positioningIconRenderer.sprite = selectedPositioningTool == ToolType.Move ? moveSprite : deleteSprite;
 							ActiveToolButton = ToolButtons.Position;

@@ -116,6 +116,20 @@ public class LevelEditorManager : MonoBehaviour {
 		}
 	}
 
+	// The buttons of the editor's GUI, in the form the shape editor's and the menus' take.
+	public void OpenSavePannel() {
+		CurrentGUI = GUIMode.SaveLoad;
+	}
+
+	public void CloseSaveMenu() {
+		CurrentGUI = GUIMode.InGame;
+	}
+
+	// Loads a scene by its build index (0 the game, 2 the shape editor).
+	public void LoadScene(int sceneID) {
+		Application.LoadLevel(sceneID);
+	}
+
 	void Awake() {
 		instance = this;
 		LoadShapes();

@@ -63,6 +63,12 @@ public class BuildingTests
 		Do(Click(item, "mouse"), "frames 1", "release 0", "frames 1", Click(item));
 		Chosen(ToolType.SolidBeam, gm.solidBeamSprite, gm.beamIconRenderer.sprite);
 		Assert.Same(th.solidBeamUISprite, igm.beamImages[0].sprite);
+		Do(Click(Button(gm.positioningIconRenderer)), Click(Button(gm.positioningIconRenderer)));
+		Do(Click(DropDown()[0].GetComponent<Renderer>()));
+		Chosen(ToolType.Delete, gm.deleteSprite, gm.positioningIconRenderer.sprite);
+		Do(Click(Button(gm.positioningIconRenderer)));
+		Do(Click(DropDown()[0].GetComponent<Renderer>()));
+		Chosen(ToolType.Move, gm.moveSprite, gm.positioningIconRenderer.sprite);
 	}
 
 	[Fact]

@@ -165,6 +165,30 @@ public class CampaignMenuTests
 	}
 
 	[Fact]
+	public void AnObjectiveInTheEndZoneWhilePlayingWinsAndOpensTheNextLevelForGood()
+	{
+		string data = Play.Start();
+		GameObject nextLock = Area<ProgressMenu>(4).transform.GetChild(0).gameObject;
+		Play.Do("call Th4_UIManager.CloseMenu", "set ObjectiveCog.transform.position 12,-6", "frames 1");
+		Assert.Equal(GameMenus.None, SceneManager.CurrentMenu);   // moved there in build mode
+		Play.Do("set ObjectiveCog.transform.position -3,1", "set InGameUIManager.buildModeToggle.isOn false", "frames 1",
+			"set ObjectiveCog.transform.position 12,-6", "frames 1");
+		Assert.Equal(GameMenus.Progress, SceneManager.CurrentMenu);
+		Assert.Equal(1, SceneManager.MaxAvailableLevel);
+		Assert.True(Interactable(1) && !nextLock.activeSelf);
+		EngineHost.Quit();
+
+		Play.Start(0, data);
+		Play.Do("call Th4_UIManager.OpenCampaignMenu", Click(Door(1)));
+		AssertLevel(1);
+		Play.Do("set SceneManager.MaxAvailableLevel 3", "call Th4_UIManager.levelButtons[3].PlayLevel", "set InGameUIManager.buildModeToggle.isOn false",
+			"frames 1", "set ObjectiveCog.transform.position 12,-8");
+		Assert.DoesNotContain("Exception", Play.Do("frames 1"));
+		Assert.Equal(GameMenus.Progress, SceneManager.CurrentMenu);
+		Assert.Equal(3, SceneManager.MaxAvailableLevel);   // the last level
+	}
+
+	[Fact]
 	public void PopupsWaitAcknowledgeAndTimeOut()
 	{
 		Play.Start();

@@ -30,7 +30,7 @@ public class EditorTests
 	}
 	static string[] SaveLevelAs(string name)
 	{
-		return new[] { "set LevelEditorManager.CurrentGUI SaveLoad", "frames 1", "set InputField.text " + name, "call LE_SaveMenuManager.SaveLevel", "frames 1" };
+		return new[] { "call LevelEditorManager.OpenSavePannel", "frames 1", "set InputField.text " + name, "call LE_SaveMenuManager.SaveLevel", "frames 1" };
 	}
 	static string[] Select(int component)
 	{
@@ -68,6 +68,19 @@ public class EditorTests
 		Do("call ShapeEditorManager.ClearShape", "frames 1");
 		Assert.Empty(se.shapeComponenets);
 		Assert.Equal(0, Play.Count<SE_ComponentButtonBehaviour>());
+	}
+
+	// Overlapping blocks save as their union: two squares, one 0.5 above the other, make one rectangle.
+	[Fact]
+	public void OverlappingBlocksSaveAsTheirUnion()
+	{
+		Play.Start(2);
+		Do("frames 8");
+		Do(Spawn("Square"), Spawn("Square"), Select(1), Drag(0, "0 0", "0 0.5"), SaveShapeAs("Tall"));
+		Bounds b = ShapeEditorManager.Instance.buildingBlocks.Last().bounds;
+		Near(new Vector3(0, .25f, 0), b.center);
+		Near(new Vector3(1, 1.5f, 0), b.size);
+		Assert.Single(ShapeEditorManager.Instance.basePolys.Last().Polygons);
 	}
 
 	[Fact]
@@ -115,19 +128,38 @@ public class EditorTests
 		Assert.Equal(LevelEditorManager.EditMode.Elements, LevelEditorManager.Mode);
 	}
 
+	// The level editor's buttons as the Player wires them: the save menu opens and closes, the other scenes load.
+	[Fact]
+	public void LevelEditorButtonsOpenTheSaveMenuAndTheOtherScenes()
+	{
+		Play.Start(1);
+		Press("Save/Load");
+		Assert.Equal(LevelEditorManager.GUIMode.SaveLoad, LevelEditorManager.Instance.CurrentGUI);
+		Press("Close");
+		Assert.Equal(LevelEditorManager.GUIMode.InGame, LevelEditorManager.Instance.CurrentGUI);
+		Press("Shape editor");
+		Do("frames 1");
+		Assert.Equal(2, Application.loadedLevel);
+		Play.Start(1);
+		Press("Main menu");
+		Do("frames 1");
+		Assert.Equal(0, Application.loadedLevel);
+	}
+	static void Press(string label) { UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.name == label).onClick.Invoke(); }
+
 	[Fact]
 	public void LevelsAreSavedListedLoadedAndDeleted()
 	{
 		string data = Play.Start(1);
 		Do("set LE_InGameGUIManager.multiSelectToggle.isOn true", "clickw -3 1", "set LE_InGameGUIManager.multiSelectToggle.isOn false",
-			SaveLevelAs("Alpha"), Drag(0, "0 0", "2 -2"), SaveLevelAs("Beta"), "set LevelEditorManager.CurrentGUI SaveLoad", "frames 1");
+			SaveLevelAs("Alpha"), Drag(0, "0 0", "2 -2"), SaveLevelAs("Beta"), "call LevelEditorManager.OpenSavePannel", "frames 1");
 		Assert.True(File.Exists(Path.Combine(data, "Clevels", "Alpha")) && File.Exists(Path.Combine(data, "LevelThumbnails", "Alpha")));
 		LE_LevelButtonBehaviour[] buttons = UnityEngine.Object.FindObjectsOfType<LE_LevelButtonBehaviour>();
 		Assert.Equal(new[] { "Alpha", "Beta" }, buttons.Select(b => b.levelText.text));
 		Assert.Equal(256, buttons[0].levelGraphic.sprite.texture.width);
 		Do("set LE_SaveMenuManager.levelButtons[0].myToggle.isOn true", "call LE_SaveMenuManager.LoadLevel", "frames 1");
 		Near(new Vector3(-3, 1, 0), At("Objective 1"));
-		Do("set LevelEditorManager.CurrentGUI SaveLoad", "frames 1", "set LE_SaveMenuManager.levelButtons[1].myToggle.isOn true", "call LE_SaveMenuManager.DeleteLevel");
+		Do("call LevelEditorManager.OpenSavePannel", "frames 1", "set LE_SaveMenuManager.levelButtons[1].myToggle.isOn true", "call LE_SaveMenuManager.DeleteLevel");
 		Assert.False(File.Exists(Path.Combine(data, "Clevels", "Beta")) || File.Exists(Path.Combine(data, "LevelThumbnails", "Beta")));
 		Assert.Equal("Alpha", Play.Live<LE_LevelButtonBehaviour>().levelText.text);
 		Assert.Equal(1, Play.Count<LE_LevelButtonBehaviour>());
@@ -150,7 +182,7 @@ public class EditorTests
 		Assert.Equal(LevelTypeValue.Personal, SceneManager.LevelType);
 		PropBehaviour prop = Assert.Single(UnityEngine.Object.FindObjectsOfType<PropBehaviour>());
 		Near(new Vector3(0, -3, -1), prop.transform.position);
-		Assert.Equal(7, prop.polySet.Polygons.First().Points.Count);
+		Assert.Equal("7", Do("get PropBehaviour[0].polySet.Polygons[0].Points.Count").Trim());   // an indexed member after Type[i]
 		Assert.Equal(2, Play.Count<ObjectiveCog>());
 		Assert.NotNull(Play.Live<StartZoneBehaviour>());
 		Assert.NotNull(Play.Live<EndZoneBehaviour>());
@@ -175,12 +207,12 @@ public class EditorTests
 	public void LevelSaveMenuReusesButtonsWhenTheListShrinks()
 	{
 		Play.Start(1);
-		Do(SaveLevelAs("A"), SaveLevelAs("B"), SaveLevelAs("C"), SaveLevelAs("D"), "set LevelEditorManager.CurrentGUI SaveLoad", "frames 1");
+		Do(SaveLevelAs("A"), SaveLevelAs("B"), SaveLevelAs("C"), SaveLevelAs("D"), "call LevelEditorManager.OpenSavePannel", "frames 1");
 		LE_LevelButtonBehaviour last = UnityEngine.Object.FindObjectsOfType<LE_LevelButtonBehaviour>()[3];
 		Vector3 place = last.transform.position;
 		Do("set LE_SaveMenuManager.levelButtons[3].myToggle.isOn true", "call LE_SaveMenuManager.DeleteLevel");
 		Assert.False(last.gameObject.activeSelf);
-		Do("set InputField.text E", "call LE_SaveMenuManager.SaveLevel", "set LevelEditorManager.CurrentGUI SaveLoad", "frames 1");
+		Do("set InputField.text E", "call LE_SaveMenuManager.SaveLevel", "call LevelEditorManager.OpenSavePannel", "frames 1");
 		Assert.True(last.gameObject.activeSelf);
 		Assert.Equal("E", last.levelText.text);
 		Assert.Equal(place, last.transform.position);

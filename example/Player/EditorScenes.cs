@@ -37,9 +37,9 @@ public static partial class Scenes
 		Wire(gui.moveModeToggle.onValueChanged, gui, "MoveModeValueChanged");
 		Wire(gui.cameraModeToggle.onValueChanged, gui, "OnCameraToggleChange");
 		Wire(gui.multiSelectToggle.onValueChanged, gui, "OnMultiSelectToggleChange");
-		Btn(root, "Save/Load", .76f, .9f, .88f, 1, null, null).onClick.AddListener(() => editor.CurrentGUI = LevelEditorManager.GUIMode.SaveLoad);
-		Btn(root, "Shape editor", .88f, .9f, 1, 1, null, null).onClick.AddListener(() => Application.LoadLevel(2));
-		Btn(root, "Main menu", .64f, .9f, .76f, 1, null, null).onClick.AddListener(() => Application.LoadLevel(0));
+		Btn(root, "Save/Load", .76f, .9f, .88f, 1, editor, "OpenSavePannel");
+		Btn(root, "Shape editor", .88f, .9f, 1, 1, editor, "LoadScene", 2);
+		Btn(root, "Main menu", .64f, .9f, .76f, 1, editor, "LoadScene", 0);
 
 		RectTransform save = UiOff("LE_SaveMenu");
 		CanvasOn(save, true);
@@ -58,7 +58,7 @@ public static partial class Scenes
 		Btn(save, "Save", .62f, .05f, .7f, .15f, menu, "SaveLevel");
 		Btn(save, "Load", .72f, .05f, .8f, .15f, menu, "LoadLevel");
 		Btn(save, "Delete", .82f, .05f, .9f, .15f, menu, "DeleteLevel");
-		Btn(save, "Close", .9f, .9f, 1, 1, null, null).onClick.AddListener(() => editor.CurrentGUI = LevelEditorManager.GUIMode.InGame);
+		Btn(save, "Close", .9f, .9f, 1, 1, editor, "CloseSaveMenu");
 
 		save.gameObject.SetActive(true);
 		root.gameObject.SetActive(true);

@@ -144,7 +144,7 @@ public static class Program
 		for (int k = seg.Length - 1; k >= 1; k--)
 		{
 			string head = string.Join(".", seg, 0, k);
-			int b = head.EndsWith("]") ? head.IndexOf('[') : -1;
+			int b = head.EndsWith("]") ? head.LastIndexOf('[') : -1;
 			Type t = FindType(b < 0 ? head : head.Substring(0, b));
 			if (t != null) { members = seg.Skip(k).ToArray(); s_Index = b < 0 ? 0 : int.Parse(head.Substring(b + 1, head.Length - b - 2)); return t; }
 		}

@@ -133,7 +133,7 @@ public static partial class Scenes
 	{
 		return Ui(name, parent, x0, y0, x1, y1).gameObject.AddComponent<Image>();
 	}
-	// A button whose click calls target.method (an inspector wiring), or runs an action.
+	// A button whose click calls target.method (an inspector wiring).
 	static Button Btn(Transform parent, string label, float x0, float y0, float x1, float y1, Object target, string method, object arg = null)
 	{
 		Image image = Img(parent, label, x0, y0, x1, y1);

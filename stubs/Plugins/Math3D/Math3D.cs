@@ -25,13 +25,13 @@ public static class Math3D
 		return len2 > 0f ? linePoint + lineVec * (Vector3.Dot(point - linePoint, lineVec) / len2) : linePoint;
 	}
 
-	/// <summary>For a point on the line through a and b: 0 when it lies on the segment (ends included),
-	/// 1 when it lies beyond a, 2 when it lies beyond b.</summary>
+	/// <summary>For a point on the line through a and b: 0 when it lies on the segment or at b,
+	/// 1 when it lies at a or beyond it, 2 when it lies beyond b.</summary>
 	public static int PointOnWhichSideOfLineSegment(Vector3 a, Vector3 b, Vector3 point)
 	{
 		Vector3 ab = b - a;
 		float along = Vector3.Dot(point - a, ab);
-		if (along < 0f) return 1;
+		if (along <= 0f) return 1;
 		return along > Vector3.Dot(ab, ab) ? 2 : 0;
 	}
 

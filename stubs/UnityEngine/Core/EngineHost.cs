@@ -2,7 +2,7 @@
 // program one frame at a time. Messages are called by name through reflection, any visibility, on every
 // component that declares them (scripts and engine components alike):
 // Awake and OnEnable when an object becomes live (created active in the scene, activated, instantiated),
-// Start once before its first Update, Update, coroutines, LateUpdate, OnGUI, OnDisable, OnDestroy,
+// Start once before its first Update, OnTriggerEnter2D (see Physics2D), Update, coroutines, LateUpdate, OnGUI, OnDisable, OnDestroy,
 // OnApplicationPause(bool), OnApplicationQuit. An exception in a script is logged, the frame goes on.
 using System;
 using System.Collections;
@@ -33,7 +33,7 @@ namespace UnityEngine
 		public static void SetTouch(int fingerId, TouchPhase phase, Vector2 pos) { Input.SetTouch(fingerId, phase, pos); }
 		public static IEnumerable<Object> LiveObjects { get { return s_Objects.Where(g => g.IsLive).Cast<Object>().ToArray(); } }
 
-		// One frame: time, Starts, Update, coroutines, LateUpdate, OnGUI, destroys, end-of-frame coroutines, level load.
+		// One frame: time, Starts, trigger messages, Update, coroutines, LateUpdate, OnGUI, destroys, end-of-frame coroutines, level load.
 		public static void Step()
 		{
 			Time.Advance(FrameTime);
@@ -52,6 +52,7 @@ namespace UnityEngine
 				}
 				if (!any) break;
 			}
+			Physics2D.SendTriggers(s_Objects.ToArray());
 			Each("Update");
 			CoroutineRunner.RunFrame();
 			Each("LateUpdate");

@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.Collider2D, BoxCollider2D, CircleCollider2D and PolygonCollider2D (no simulation; real shapes for OverlapPoint).
+// Engine stand-in: UnityEngine.Collider2D, BoxCollider2D, CircleCollider2D and PolygonCollider2D (no simulation; real shapes for OverlapPoint and bounds).
 using System;
 
 namespace UnityEngine
@@ -18,6 +18,8 @@ namespace UnityEngine
 		}
 		internal abstract void FitTo(Sprite sprite);
 		internal abstract bool ContainsWorld(Vector2 p);
+		// World-space box around the shape.
+		public abstract Bounds bounds { get; }
 
 		internal Vector2 ToLocal(Vector2 p)
 		{
@@ -26,7 +28,7 @@ namespace UnityEngine
 		}
 
 		// A disabled collider, or one on an inactive object, is not in the physics world: nothing overlaps it.
-		bool InWorld { get { return enabled && gameObject.activeInHierarchy; } }
+		internal bool InWorld { get { return enabled && gameObject.activeInHierarchy; } }
 		public bool OverlapPoint(Vector2 point) { return InWorld && ContainsWorld(point); }
 	}
 
@@ -41,6 +43,7 @@ namespace UnityEngine
 			Vector2 d = ToLocal(p);
 			return Mathf.Abs(d.x) <= Mathf.Abs(size.x) * 0.5f && Mathf.Abs(d.y) <= Mathf.Abs(size.y) * 0.5f;
 		}
+		public override Bounds bounds { get { return Renderer.TransformBounds(new Bounds(offset, size), transform.localToWorldMatrix); } }
 	}
 
 	public sealed class CircleCollider2D : Collider2D
@@ -52,6 +55,7 @@ namespace UnityEngine
 		// A circle stays a circle under any scale: its radius grows with the larger of the x and y scales.
 		float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
 		internal override bool ContainsWorld(Vector2 p) { return (p - (Vector2)transform.TransformPoint(offset)).magnitude <= WorldRadius; }
+		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.one * 2 * WorldRadius); } }
 	}
 
 	public sealed class PolygonCollider2D : Collider2D
@@ -108,6 +112,21 @@ namespace UnityEngine
 					if ((a.y > p.y) != (b.y > p.y) && p.x < (b.x - a.x) * (p.y - a.y) / (b.y - a.y) + a.x) inside = !inside;
 				}
 			return inside;
+		}
+		public override Bounds bounds
+		{
+			get
+			{
+				Bounds b = new Bounds(offset, Vector3.zero);
+				bool first = true;
+				foreach (Vector2[] path in m_Paths)
+					foreach (Vector2 p in path)
+					{
+						if (first) b = new Bounds(p + offset, Vector3.zero); else b.Encapsulate(p + offset);
+						first = false;
+					}
+				return Renderer.TransformBounds(b, transform.localToWorldMatrix);
+			}
 		}
 	}
 }
