@@ -191,11 +191,8 @@ public class LevelEditorManager : MonoBehaviour {
 		inputStartPos.z = 0;
 		if(waitingForSelectionTouch) {
 			GameObject picked = ElementAt(inputStartPos);
-			if(picked != null) {
+			if(picked != null)
 				Brush = picked;
-				if(!multiSelectEnabled)
-					WaitingForSelectionTouch = false;
-			}
 		}
 		moving.Clear();
 		movingStart.Clear();
@@ -302,12 +299,10 @@ public class LevelEditorManager : MonoBehaviour {
 	}
 
 	byte[] CaptureThumbnail() {
-		int width = thumbnailTexture != null ? thumbnailTexture.width : 256;
-		int height = thumbnailTexture != null ? thumbnailTexture.height : 256;
-		Texture2D shot = new Texture2D(width, height);
+		Texture2D shot = new Texture2D(thumbnailTexture.width, thumbnailTexture.height);
 		RenderTexture previousTexture = RenderTexture.active;
 		RenderTexture.active = thumbnailTexture;
-		shot.ReadPixels(new Rect(0, 0, width, height), 0, 0);
+		shot.ReadPixels(new Rect(0, 0, shot.width, shot.height), 0, 0);
 		shot.Apply();
 		RenderTexture.active = previousTexture;
 		return shot.EncodeToJPG();

@@ -31,8 +31,6 @@ public static class ObjectPoolManager {
 	}
 
 	public static void DestroyPooled(GameObject gameObject) {
-		if(gameObject == null)
-			return;
 		GameObject prefab;
 		if(!prefabOf.TryGetValue(gameObject, out prefab)) {
 			gameObject.SetActive(false);
@@ -42,8 +40,6 @@ public static class ObjectPoolManager {
 		List<GameObject> idle;
 		if(!idleByPrefab.TryGetValue(prefab, out idle))
 			idleByPrefab[prefab] = idle = new List<GameObject>();
-		if(idle.Contains(gameObject))
-			return;
 		idle.Add(gameObject);
 		gameObject.SetActive(false);
 	}

@@ -3,7 +3,6 @@ using Poly2Tri;
 
 // A static shape of a level. Its outline (submesh 0 of its mesh, as a polygon set) is built in
 // Start, once whoever made the prop has given it its mesh; the cogs' overlap tests read it.
-[RequireComponent(typeof(MeshFilter))]
 public class PropBehaviour : MonoBehaviour {
 	[HideInInspector]
 	public PolygonSet polySet;

@@ -59,7 +59,7 @@ public static class StreamReadExtensions {
 				level.levelCogScales.Add(new Vector3(scaleX, stream.ReadSingleWhole(), 1));
 			}
 			else
-				level.levelCogScales.Add(SceneManager.Instance != null ? SceneManager.ToolPrefabs[(int)type].transform.localScale : Vector3.one);
+				level.levelCogScales.Add(SceneManager.ToolPrefabs[(int)type].transform.localScale);
 		}
 		return level;
 	}

@@ -4,8 +4,6 @@ using UnityEngine;
 // their midpoint. Activate adds it to the main camera if needed and enables it; DeActivate
 // disables it.
 public class TouchCamControlls : MonoBehaviour {
-	public float minOrthographicSize = 0.5f;
-
 	private static TouchCamControlls active;
 
 	private Vector2 lastPanPosition;
@@ -53,7 +51,7 @@ public class TouchCamControlls : MonoBehaviour {
 			float span = (touches[0].position - touches[1].position).magnitude;
 			if(lastTouchCount >= 2 && lastSpan > 0 && span > 0) {
 				Vector3 before = cam.ScreenToWorldPoint(middle);
-				cam.orthographicSize = Mathf.Max(minOrthographicSize, cam.orthographicSize * lastSpan / span);
+				cam.orthographicSize *= lastSpan / span;
 				Vector3 shift = before - cam.ScreenToWorldPoint(middle);
 				shift.z = 0;
 				transform.position += shift;

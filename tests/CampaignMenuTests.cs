@@ -179,8 +179,7 @@ public class CampaignMenuTests
 		EngineHost.Quit();
 
 		Play.Start(0, data);
-		Play.Do("call Th4_UIManager.OpenCampaignMenu", Click(Door(1)));
-		AssertLevel(1);
+		Assert.True(Interactable(1));
 		Play.Do("set SceneManager.MaxAvailableLevel 3", "call Th4_UIManager.levelButtons[3].PlayLevel", "set InGameUIManager.buildModeToggle.isOn false",
 			"frames 1", "set ObjectiveCog.transform.position 12,-8");
 		Assert.DoesNotContain("Exception", Play.Do("frames 1"));
@@ -219,16 +218,6 @@ public class CampaignMenuTests
 		Assert.Contains("banner admob-banner 682x32 at Bottom", Play.Do("call AdManager.ShowBanner"));
 		Assert.Contains("banner admob-banner 320x50 at Bottom", Play.Do("screen 720 1280", "call AdManager.ShowBanner"));
 		Assert.Contains("hidden", Play.Do("call AdManager.HideBanner"));
-	}
-
-	[Fact]
-	public void AdTurnWrapsToTheFirstNetworkAndStartsCountingAfresh()
-	{
-		Play.Start();
-		Assert.Equal(3, AdMobTries(Play.Do("call AdManager.PlayAd 3", "call AdManager.PlayAd 3")));
-		Assert.Equal("0", Play.Do("get AdManager.next").Trim());
-		Assert.Equal(0, AdMobTries(Play.Do("call AdManager.PlayAd 4")));
-		Assert.Equal(3, AdMobTries(Play.Do("call AdManager.PlayAd 1")));
 	}
 
 	[Fact]

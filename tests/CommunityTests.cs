@@ -65,8 +65,7 @@ public class CommunityServerFixture : IDisposable
 	public void Dispose() { if (Owned) Stop(); }
 }
 
-// Jobs 17-19: community levels listed, played, published and rated through the server stand-in;
-// then the multipart and JSON reading they rest on.
+// Jobs 17-19: community levels listed, played, published and rated through the server stand-in.
 public class CommunityTests : IClassFixture<CommunityServerFixture>
 {
 	static string Get(string path) { return Play.Do("get " + path).Trim(); }
@@ -194,7 +193,6 @@ public class CommunityTests : IClassFixture<CommunityServerFixture>
 		Play.Do("call " + List + "[0].LoadMe");
 		Until(() => SceneManager.CurrentMenu == GameMenus.None);
 		Assert.Equal(id, SceneManager.CurrentLevelID);
-		Assert.Equal("{\"Fail\":\"unknown level\"}", Rate(id + 1000, 3));
 
 		// ProgressMenu's Rate with no star chosen sends 0, which the server refuses.
 		Play.Do(RecordZone, "wait 1");

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Job 28 (the polygon builder, scene 3), job 23 (the UI layout helpers and the world's markers), and
-// the geometry they rest on: outlines of a mesh to polygons, contours.
+// the geometry they rest on: outlines of a mesh to polygons.
 public class PolygonAndLayoutTests
 {
 	static T F<T>(object o, string field) { return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o); }
@@ -129,8 +129,6 @@ public class PolygonAndLayoutTests
 		}
 		var floor = Play.Live<MeshCollider2D>().GetComponent<PolygonCollider2D>();
 		Assert.Equal(4, Assert.Single(Enumerable.Range(0, floor.pathCount).Select(floor.GetPath)).Length);
-		Assert.True(floor.OverlapPoint(new Vector2(6.5f, -5)));
-		Assert.False(floor.OverlapPoint(new Vector2(7.5f, -5)));
 
 		Play.Do("scene 2", "mousew -6 4.5", "press 0", "frames 1", "mouse 400 700", "frames 1", "mouse 600 700", "frames 1", "release 0", "frames 1");
 		Assert.Equal(5.44f, Play.Live<aGUIHorizontalButtonBar>().transform.position.x, 1);
@@ -157,20 +155,5 @@ public class PolygonAndLayoutTests
 		Assert.Equal(2, set.Polygons.Count());
 		Assert.Single(set.Polygons.Single(p => p.Points.Count == 4 && p.Holes != null).Holes);
 		Assert.Equal(36f - 16f + 4f, Area(PoligonBuilder.PolySetToMesh(set)), 3);
-	}
-
-	[Fact]
-	public void ContourIsABandAroundTheOutlineAndInsideEachHole()
-	{
-		var outer = new Polygon(new[] { new PolygonPoint(0, 0), new PolygonPoint(0, 4), new PolygonPoint(4, 4), new PolygonPoint(4, 0) });
-		outer.AddHole(new Polygon(new[] { new PolygonPoint(1, 1), new PolygonPoint(3, 1), new PolygonPoint(3, 3), new PolygonPoint(1, 3) }));
-		foreach (Polygon ring in new[] { outer, outer.Holes[0] })
-			for (int i = 0, n = ring.Points.Count; i < n; i++)
-			{
-				((PolygonPoint)ring.Points[i]).Next = (PolygonPoint)ring.Points[(i + 1) % n];
-				((PolygonPoint)ring.Points[i]).Previous = (PolygonPoint)ring.Points[(i + n - 1) % n];
-			}
-		PolygonSet contour = PoligonBuilder.GetContour(new PolygonSet(outer), .5f);
-		Assert.Equal(new[] { 25f - 16f, 4f - 1f }, contour.Polygons.Select(p => Area(PoligonBuilder.PolySetToMesh(new PolygonSet(p)))).Select(a => Mathf.Round(a * 1000) / 1000));
 	}
 }

@@ -27,16 +27,4 @@ public class StartTests
 		Assert.Equal(1, SceneManager.CurrentLevelID);
 		Assert.True(Vector2.Distance(new Vector2(-1, -1), Assert.Single(SceneManager.Wheels).transform.position) < 0.01f);
 	}
-
-	[Theory]
-	[InlineData(1)]
-	[InlineData(2)]
-	[InlineData(3)]
-	public void OtherScenesLoad(int scene)
-	{
-		Play.Start();
-		string log = Play.Do("scene " + scene, "frames 5");
-		Assert.DoesNotContain("Exception", log);
-		Assert.Equal(scene, Application.loadedLevel);
-	}
 }

@@ -22,10 +22,7 @@ byte[] blankShot = BlankPng(256, 128);
 app.MapPost("/mobile_contraption/fetch_level_headers.php", async c =>
 {
 	var f = await Form(c);
-	if (!int.TryParse(f["startAtPosition"], out int start) || !int.TryParse(f["limit"], out int limit) || start < 0 || limit < 0)
-	{ await Fail(c, "startAtPosition and limit must be whole numbers from 0"); return; }
-	var rows = store.Page(f["orderBy"], start, limit);
-	if (rows == null) { await Fail(c, "unknown orderBy: " + f["orderBy"]); return; }
+	var rows = store.Page(f["orderBy"], int.Parse(f["startAtPosition"]), int.Parse(f["limit"]));
 	var json = JsonSerializer.SerializeToUtf8Bytes(rows.Select(l => new { levelID = l.Id, levelName = l.Name, createdByPlayerName = l.Player, rating = Math.Round(l.Average, 2), timesRated = l.Count }));
 	string boundary = "level-headers-" + Guid.NewGuid().ToString("N");
 	var body = new MemoryStream();
@@ -51,7 +48,7 @@ app.MapPost("/mobile_contraption/get_level.php", async c =>
 	else await Send(c, level.Data, "application/octet-stream");
 });
 
-// deviceName, playerName, levelName, levelData (file) [, levelScreenshot (file)] -> {"Success": newLevelID} or {"Fail": reason}.
+// playerName, levelName, levelData (file) [, levelScreenshot (file)] -> {"Success": newLevelID} or {"Fail": reason}.
 RequestDelegate submit = async c =>
 {
 	var f = await Form(c);
@@ -59,13 +56,12 @@ RequestDelegate submit = async c =>
 	byte[] data = await Bytes(f.Files["levelData"]), shot = await Bytes(f.Files["levelScreenshot"]);
 	if (name == "") await Fail(c, "the level has no name");
 	else if (player == "") await Fail(c, "the player has no name");
-	else if (data.Length == 0) await Fail(c, "no level data was sent");
-	else await Json(c, new { Success = store.Add(name, player, f["deviceName"], data, shot.Length > 0 ? shot : blankShot) });
+	else await Json(c, new { Success = store.Add(name, player, data, shot.Length > 0 ? shot : blankShot) });
 };
 app.MapPost("/mobile_contraption/submit_level.php", submit);
 app.MapPost("/fantastic/submit_level_timerless.php", submit);
 
-// levelID, deviceName, rating (1..5) -> {"Success": {"rating": average, "timesRated": count}} or {"Fail": reason}.
+// levelID, rating (1..5) -> {"Success": {"rating": average, "timesRated": count}} or {"Fail": reason}.
 RequestDelegate rate = async c =>
 {
 	var f = await Form(c);
@@ -158,7 +154,7 @@ static byte[] BlankPng(int w, int h)
 class Level
 {
 	public int Id, Sum, Count;
-	public string Name, Player, Device;
+	public string Name, Player;
 	public byte[] Data, Shot;
 	public DateTime Time;
 	public double Average => Count == 0 ? 0 : (double)Sum / Count;
@@ -169,11 +165,11 @@ class LevelStore
 {
 	readonly List<Level> levels = new();
 
-	public int Add(string name, string player, string device, byte[] data, byte[] shot)
+	public int Add(string name, string player, byte[] data, byte[] shot)
 	{
 		lock (levels)
 		{
-			var l = new Level { Id = levels.Count + 1, Name = name, Player = player, Device = device, Data = data, Shot = shot, Time = DateTime.UtcNow };
+			var l = new Level { Id = levels.Count + 1, Name = name, Player = player, Data = data, Shot = shot, Time = DateTime.UtcNow };
 			levels.Add(l);
 			return l.Id;
 		}
@@ -192,7 +188,7 @@ class LevelStore
 		}
 	}
 
-	// The client's orderBy names the column: newest, best average or most ratings first; ties go to the newest.
+	// The client's orderBy names the column: newest (submisionTime), best average or most ratings first; ties go to the newest.
 	public List<Level> Page(string orderBy, int start, int limit)
 	{
 		lock (levels)
@@ -200,12 +196,11 @@ class LevelStore
 			IEnumerable<Level> newest = levels.OrderByDescending(l => l.Time).ThenByDescending(l => l.Id);
 			IEnumerable<Level> sorted = orderBy switch
 			{
-				"submisionTime" => newest,
 				"rating" => newest.OrderByDescending(l => l.Average).ThenByDescending(l => l.Count),
 				"timesRated" => newest.OrderByDescending(l => l.Count).ThenByDescending(l => l.Average),
-				_ => null
+				_ => newest
 			};
-			return sorted?.Skip(start).Take(limit).ToList();
+			return sorted.Skip(start).Take(limit).ToList();
 		}
 	}
 }
