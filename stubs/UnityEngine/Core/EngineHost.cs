@@ -52,7 +52,7 @@ namespace UnityEngine
 				}
 				if (!any) break;
 			}
-			Physics2D.SendTriggers(s_Objects.ToArray());
+			Physics2D.SendTriggers(s_Objects);
 			Each("Update");
 			CoroutineRunner.RunFrame();
 			Each("LateUpdate");

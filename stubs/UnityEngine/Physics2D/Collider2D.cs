@@ -1,5 +1,6 @@
 // Engine stand-in: UnityEngine.Collider2D, BoxCollider2D, CircleCollider2D and PolygonCollider2D (no simulation; real shapes for OverlapPoint and bounds).
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -117,14 +118,9 @@ namespace UnityEngine
 		{
 			get
 			{
-				Bounds b = new Bounds(offset, Vector3.zero);
-				bool first = true;
-				foreach (Vector2[] path in m_Paths)
-					foreach (Vector2 p in path)
-					{
-						if (first) b = new Bounds(p + offset, Vector3.zero); else b.Encapsulate(p + offset);
-						first = false;
-					}
+				Vector2[] all = m_Paths.SelectMany(path => path).ToArray();
+				Bounds b = new Bounds(all.Length > 0 ? all[0] + offset : offset, Vector3.zero);
+				foreach (Vector2 p in all) b.Encapsulate(p + offset);
 				return Renderer.TransformBounds(b, transform.localToWorldMatrix);
 			}
 		}
