@@ -359,10 +359,9 @@ public class SceneManager : MonoBehaviour {
 		redoStack = new Stack<MemoryStream>();
 		aPopupNotification.Init(theme.font, theme.notificationWaitingCustomization);
 		Settings = new GameSettings();
-		// untrusted certificates are only accepted from the php server
+		// only certificates that the machine trusts are accepted, the php server's included
 		ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain , sslPolicyErrors) =>
-			sslPolicyErrors == SslPolicyErrors.None
-			|| (sender is HttpWebRequest && ((HttpWebRequest)sender).RequestUri.Host == new System.Uri(communityBaseURL).Host);
+			sslPolicyErrors == SslPolicyErrors.None;
 	}
 	
 	void Start () {

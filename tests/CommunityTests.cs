@@ -47,10 +47,15 @@ public class CommunityServerFixture : IDisposable
 
 	public static void Start()
 	{
-		server = Dotnet($"\"{Dll()}\"");
+		string dll = Dll();
+		server = Dotnet($"\"{dll}\"");
 		string line;
 		while ((line = server.StandardOutput.ReadLine()) != null && !line.Contains("listening")) { }
 		if (line == null) throw new Exception("the community server did not start: " + server.StandardError.ReadToEnd());
+		// the game accepts trusted certificates only: Mono's store trusts the server's, as README says
+		var trust = Process.Start(new ProcessStartInfo("cert-sync", $"--user \"{Path.Combine(Path.GetDirectoryName(dll), "levels.example.crt")}\"") { UseShellExecute = false, RedirectStandardOutput = true });
+		trust.StandardOutput.ReadToEnd();
+		trust.WaitForExit();
 		server.StandardOutput.ReadToEndAsync();   // drained from now on, so its logging never blocks it
 		server.StandardError.ReadToEndAsync();
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the game's community level server (not rebuilt): keeps levels in memory and answers the game's posts.
-// Build: dotnet build; start: dotnet bin/Debug/net10.0/CommunityServer.dll [--port N] (HTTPS on 127.0.0.1:443 by default, self-signed CN=levels.example).
+// Build: dotnet build; start: dotnet bin/Debug/net10.0/CommunityServer.dll [--port N] (HTTPS on 127.0.0.1:443 by default, self-signed CN=levels.example, its certificate in levels.example.crt beside it).
 using System.Buffers.Binary;
 using System.IO.Compression;
 using System.Net;
@@ -105,14 +105,19 @@ static Task Fail(HttpContext c, string reason, int status = 200) => Json(c, new 
 
 static string ImageType(byte[] b) => b.Length > 3 && b[0] == 0x89 && b[1] == 'P' ? "image/png" : b.Length > 2 && b[0] == 0xFF && b[1] == 0xD8 ? "image/jpeg" : "application/octet-stream";
 
+// Made at the first start and kept beside the server, so that the game trusts it once (README: cert-sync).
 static X509Certificate2 Certificate()
 {
+	string pfx = Path.Combine(AppContext.BaseDirectory, "levels.example.pfx");
+	if (File.Exists(pfx)) return X509CertificateLoader.LoadPkcs12FromFile(pfx, null);
 	using var rsa = RSA.Create(2048);
 	var request = new CertificateRequest("CN=levels.example", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 	var san = new SubjectAlternativeNameBuilder();
 	san.AddDnsName("levels.example");
 	request.CertificateExtensions.Add(san.Build());
 	using var cert = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+	File.WriteAllBytes(pfx, cert.Export(X509ContentType.Pfx));
+	File.WriteAllText(Path.ChangeExtension(pfx, ".crt"), cert.ExportCertificatePem());
 	return X509CertificateLoader.LoadPkcs12(cert.Export(X509ContentType.Pfx), null);
 }
 
