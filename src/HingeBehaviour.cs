@@ -638,7 +638,7 @@ public class HingeBehaviour : CogBehaviour {
 		if(leftHinge.connectedBody != null){
 			distVal = (localAnchor - leftAnchor.transform.localPosition).magnitude;
 			if(distVal < .01f){
-				HingeBehaviour beamtoaddtoresult = leftHinge.connectedBody.GetComponent<HingeBehaviour>();
+				CogBehaviour beamtoaddtoresult = leftHinge.connectedBody.GetComponent<CogBehaviour>();
 				if(!result.Contains(beamtoaddtoresult)){
 					if(log)Debug.Log("Adding " + beamtoaddtoresult.name + " to result arg of GetAllBeamsAnchoredOnMyPoint");
 				
@@ -652,7 +652,7 @@ public class HingeBehaviour : CogBehaviour {
 		if(rightHinge.connectedBody != null){
 			distVal = (localAnchor - rightAnchor.transform.localPosition).magnitude;
 			if(distVal < .01f){
-				HingeBehaviour beamtoaddtoresult = rightHinge.connectedBody.GetComponent<HingeBehaviour>();
+				CogBehaviour beamtoaddtoresult = rightHinge.connectedBody.GetComponent<CogBehaviour>();
 				if(!result.Contains(beamtoaddtoresult)){
 					if(log)Debug.Log("Adding " + beamtoaddtoresult.name + " to result arg of GetAllBeamsAnchoredOnMyPoint");
 					result.Add(beamtoaddtoresult);

@@ -165,11 +165,11 @@ public class ObjectiveCog : CogBehaviour //cant put forts on this class
 					return oC.OverlapsObjective(this);
 			case ToolType.ObjectiveRect:
 			{	//should just test the in-range after finding the in-bounds but it handles resizing
-					float oSize = oC.renderer.bounds.size.x;
+					Vector3 oSize = (renderer.bounds.size + oC.renderer.bounds.size)/2;
 					Vector2 displacement = transform.position - oC.transform.position;displacement.x = System.Math.Abs(displacement.x);displacement.y = System.Math.Abs(displacement.y);
-					// Both axis offsets are compared with oC's width only: for width 2, offsets
-					// (1.5, 0.5) overlap and (2.5, 0.5) do not. A piece never overlaps itself.
-					return (oC != this && System.Math.Abs(displacement.x) < oSize && System.Math.Abs(displacement.y) < oSize);
+					// Each axis offset is compared with the two half sizes on that axis: for widths 2
+					// and 4, offsets (2.5, 0.5) overlap and (3.5, 0.5) do not. A piece never overlaps itself.
+					return (oC != this && System.Math.Abs(displacement.x) < oSize.x && System.Math.Abs(displacement.y) < oSize.y);
 			}
 			default:
 				return false;

@@ -652,7 +652,7 @@ public class SceneManager : MonoBehaviour {
 								break;
 								case ToolType.WaterBeam:
 								case ToolType.SolidBeam:
-									if(beamLeftAnchorSet) {
+									if(beamLeftAnchorSet && toolBrush != null) { // no brush when the touch began outside the zone
 										inputPos = toolBrush.GetComponent<HingeBehaviour>().rightAnchor.transform.position;
 										haveActionableInput = true;
 									}
@@ -997,13 +997,13 @@ public class SceneManager : MonoBehaviour {
 					if(cogChecked.GetType() == typeof(WheelBehaviour)) { // If a wheel is in picture, it always wins at non-distinct collisions
 						targetCollider = u;
 					}
-					else if(targetCollider.transform.root.GetComponent<HingeBehaviour>() != null) {// If not go based on anchor properties
+					else if(cogChecked.GetType() == typeof(HingeBehaviour) && targetCollider.transform.root.GetComponent<HingeBehaviour>() != null) {// If not go based on anchor properties
 						if(((HingeBehaviour) cogChecked).leftAnchor == u.transform) {
 							if(((HingeBehaviour) cogChecked).leftHinge.connectedBody == null) targetCollider = u;
 							else {
 								temp_HB = ((HingeBehaviour) cogChecked).leftHinge.connectedBody.GetComponent<HingeBehaviour>();
-								// Don't overwrite targetCollider if you're anchoring left to a newly minted beam's endpoint
-								if(((HingeBehaviour) cogChecked).leftHinge.connectedAnchor != (Vector2)temp_HB.leftAnchor.localPosition && ((HingeBehaviour) cogChecked).leftHinge.connectedAnchor != (Vector2)temp_HB.rightAnchor.localPosition)
+								// Don't overwrite targetCollider if you're anchoring left to a newly minted beam's endpoint (a wheel or objective isn't one)
+								if(temp_HB == null || ((HingeBehaviour) cogChecked).leftHinge.connectedAnchor != (Vector2)temp_HB.leftAnchor.localPosition && ((HingeBehaviour) cogChecked).leftHinge.connectedAnchor != (Vector2)temp_HB.rightAnchor.localPosition)
 									targetCollider = u;
 							}
 						}
@@ -1011,8 +1011,8 @@ public class SceneManager : MonoBehaviour {
 							if(((HingeBehaviour) cogChecked).rightHinge.connectedBody == null) targetCollider = u;
 							else {
 								temp_HB = ((HingeBehaviour) cogChecked).rightHinge.connectedBody.GetComponent<HingeBehaviour>();
-								// Don't overwrite targetCollider if you're anchoring right to a newly minted beam's endpoint
-								if(((HingeBehaviour) cogChecked).rightHinge.connectedAnchor != (Vector2)temp_HB.leftAnchor.localPosition && ((HingeBehaviour) cogChecked).rightHinge.connectedAnchor != (Vector2)temp_HB.rightAnchor.localPosition)
+								// Don't overwrite targetCollider if you're anchoring right to a newly minted beam's endpoint (a wheel or objective isn't one)
+								if(temp_HB == null || ((HingeBehaviour) cogChecked).rightHinge.connectedAnchor != (Vector2)temp_HB.leftAnchor.localPosition && ((HingeBehaviour) cogChecked).rightHinge.connectedAnchor != (Vector2)temp_HB.rightAnchor.localPosition)
 									targetCollider = u;
 							}
 						}

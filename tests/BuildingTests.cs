@@ -101,6 +101,10 @@ public class BuildingTests
 		Assert.Same(SceneManager.Theme.waterBeamSprites[2], Beams[1].spriteHolder.sprite);
 		Do(OtherBeam, Two(1.5, 1, 4.5, 1));
 		Assert.Equal(2, Beams.Count);
+		// by touch: the left end set, then a touch begun and ended outside the start zone places nothing
+		Do("platform Android", "touch 0 Began 640 300", "frames 1", "touch 0 Ended 640 300", "frames 1");
+		Assert.DoesNotContain("Exception", Play.Do("touch 0 Began 1000 300", "frames 1", "touch 0 Ended 1000 300", "frames 1"));
+		Assert.Equal(2, Beams.Count);
 	}
 
 	[Fact]
@@ -118,6 +122,8 @@ public class BuildingTests
 		At(Beams[0].leftAnchor, -1, 0);
 		Assert.Same(Wheels[2].rigidbody2D, Beams[1].rightHinge.connectedBody);
 		Assert.Equal(BeamState.FullyConnected, Beams[1].ConnectionState);
+		// by touch, a touch on empty space selects nothing
+		Assert.DoesNotContain("Exception", Play.Do("platform Android", "touch 0 Began 500 300", "frames 1", "touch 0 Ended 500 300", "frames 1"));
 	}
 
 	[Fact]
@@ -222,6 +228,15 @@ public class BuildingTests
 		round.transform.position = new Vector3(0, -.2f, 0);   // 0.6 below the box: within its radius
 		square.transform.position = new Vector3(.8f, 1.2f, 0);   // its edge crosses the box's
 		Assert.True(round.OverlapsProp(box) && square.OverlapsProp(box));
+
+		// squares of widths w and 2w overlap, from either side, while their centres are under 1.5w apart on each axis
+		ObjectiveCog big = ObjectPoolManager.CreatePooled(SceneManager.ToolPrefabs[(int)ToolType.ObjectiveRect], Vector3.zero, Quaternion.identity).GetComponent<ObjectiveCog>();
+		big.transform.localScale = new Vector3(2, 2, 1);
+		float w = square.renderer.bounds.size.x;
+		big.transform.position = square.transform.position + new Vector3(1.25f * w, w, 0);
+		Assert.True(square.OverlapsObjective(big) && big.OverlapsObjective(square));
+		big.transform.position = square.transform.position + new Vector3(1.75f * w, 0, 0);
+		Assert.False(square.OverlapsObjective(big) || big.OverlapsObjective(square));
 	}
 
 	[Fact]

@@ -57,6 +57,7 @@ public class EditorTests
 		ShapeEditorManager se = ShapeEditorManager.Instance;
 		Assert.All(se.buildingBlocks, m => Assert.True(File.Exists(Path.Combine(data, "MyShapesThumbnails", m.name))));
 		Assert.Equal(4, Play.Count<SE_ShapeButtonBehaviour>());
+		Assert.Equal(1, se.buildingBlocks.Single(m => m.name == "Circle").bounds.size.x, 3);   // CreateCircle(0.5)
 		Do(Spawn("Square"), Spawn("Triangle"), Spawn("Circle"), Select(1), Drag(0, "0 0", "0 0.8"), Select(0), Drag(1, "0 0", "1 0.5"),
 			"set SE_IngameGUIManager.rotateToggle.isOn true", "mouse 640 360", "press 1", "frames 1", "mouse 652 376", "frames 1", "release 1", "frames 1",
 			Select(2), "call ShapeEditorManager.RemoveCurrentElement", "frames 1");
