@@ -105,13 +105,14 @@ static Task Fail(HttpContext c, string reason, int status = 200) => Json(c, new 
 
 static string ImageType(byte[] b) => b.Length > 3 && b[0] == 0x89 && b[1] == 'P' ? "image/png" : b.Length > 2 && b[0] == 0xFF && b[1] == 0xD8 ? "image/jpeg" : "application/octet-stream";
 
-// Made at the first start and kept beside the server, so that the game trusts it once (README: cert-sync).
+// Made at the first start and kept beside the server, so that the game trusts it once (README: cert-sync). Its subject
+// is unique: cert-sync keeps one certificate per subject, so another build's never stands in its place.
 static X509Certificate2 Certificate()
 {
 	string pfx = Path.Combine(AppContext.BaseDirectory, "levels.example.pfx");
 	if (File.Exists(pfx)) return X509CertificateLoader.LoadPkcs12FromFile(pfx, null);
 	using var rsa = RSA.Create(2048);
-	var request = new CertificateRequest("CN=levels.example", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+	var request = new CertificateRequest("CN=levels.example, OU=" + Guid.NewGuid().ToString("N"), rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 	var san = new SubjectAlternativeNameBuilder();
 	san.AddDnsName("levels.example");
 	request.CertificateExtensions.Add(san.Build());
