@@ -100,6 +100,7 @@ public class Th4_PLevelListManager : MonoBehaviour
         else
         {
             Debug.LogWarning("Couldn't find file " + path);           
+            imgTexture = new Texture2D(256,256);
         }     
 
        return imgTexture;

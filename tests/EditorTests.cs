@@ -226,4 +226,15 @@ public class EditorTests
 		Assert.DoesNotContain("Exception", Do("call Th4_UIManager.OpenCommunityMenu", "call Th4_UIManager.OpenPLevels", "frames 3"));
 		Assert.Equal(0, Play.Count<Th4_IGPLevelButtonBehave>());
 	}
+
+	// A level whose thumbnail file is missing is listed with a blank one, and so are the rest.
+	[Fact]
+	public void PersonalListShowsALevelWithoutItsThumbnail()
+	{
+		string data = Play.Start(1);
+		Do("frames 2", "call LevelEditorManager.SaveLevelAs Alpha", "call LevelEditorManager.SaveLevelAs Beta");
+		File.Delete(Path.Combine(data, "LevelThumbnails", "Beta"));
+		Assert.DoesNotContain("Exception", Do("scene 0", "frames 2", "call Th4_UIManager.OpenCommunityMenu", "call Th4_UIManager.OpenPLevels", "frames 3"));
+		Assert.Equal(2, Play.Count<Th4_IGPLevelButtonBehave>());
+	}
 }
