@@ -79,7 +79,7 @@ public class ProgressMenu : MonoBehaviour
     void LevelTypeRelatedUI()
     {
         //Do we even have a Next/Publish/rate Button
-        if (SceneManager.LevelType != LevelTypeValue.Quick || SceneManager.CurrentLevelID < SceneManager.MaxAvailableLevel)
+        if (SceneManager.LevelType != LevelTypeValue.Campaign || SceneManager.CurrentLevelID < SceneManager.MaxAvailableLevel)
         {
             if (aGUI.BoundsBasedButton(pannel.GUICam, pannel.interactiveAreas[4].renderer.bounds))
             {

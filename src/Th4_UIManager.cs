@@ -456,13 +456,14 @@ public class Th4_UIManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The progress screen's single button does per-type work: campaign advances one level and
-	/// returns to play, community swaps the rating button's triggers, personal saves the player
-	/// name and uploads the level.
+	/// The progress screen's single button does per-type work: campaign advances one level, when
+	/// the next is open, and returns to play, community swaps the rating button's triggers,
+	/// personal saves the player name and uploads the level.
 	/// </summary>
 	public void NextContextSpecificStep () {
 		switch (SceneManager.LevelType) {
 		case LevelTypeValue.Campaign:
+			if (SceneManager.CurrentLevelID >= SceneManager.MaxAvailableLevel) break;
 			SceneManager.CurrentLevelID++;
 			CloseMenu ();
 			break;

@@ -152,7 +152,7 @@ public class CampaignMenuTests
 	{
 		Play.Start();
 		GameObject recZone = Object.FindObjectOfType<GUIManager>().RecZoneRenderer.gameObject;
-		Play.Do("call Th4_UIManager.CloseMenu", Click(recZone), "wait 1");
+		Play.Do("set SceneManager.MaxAvailableLevel 2", "call Th4_UIManager.CloseMenu", Click(recZone), "wait 1");
 		Assert.Equal(GameMenus.Progress, SceneManager.CurrentMenu);
 		Assert.True(Th4.progressCanvas.enabled && Object.FindObjectOfType<ProgressMenu>().GetComponent<aGUIPannel>().pannelActive);
 		Assert.Equal("Next level", Th4.levelTypeSpecificProgressButtonText.text);
@@ -161,6 +161,9 @@ public class CampaignMenuTests
 		AssertLevel(1);
 		Play.Do(Click(recZone), "wait 1", Click(Area<ProgressMenu>(4)));
 		Assert.Equal(GameMenus.None, SceneManager.CurrentMenu);
+		AssertLevel(2);
+		Play.Do(Click(recZone), "wait 1", Click(Area<ProgressMenu>(4)), "call Th4_UIManager.NextContextSpecificStep");   // no level past it is open
+		Assert.Equal(GameMenus.Progress, SceneManager.CurrentMenu);
 		AssertLevel(2);
 	}
 
