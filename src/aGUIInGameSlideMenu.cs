@@ -10,15 +10,18 @@ public class aGUIInGameSlideMenu : MonoBehaviour {
 	
 	public SpriteRenderer backgroundRenederer;
 	public float transitionTime = 0.7f;
+	private float backgroundAlpha;
 	
 	void Awake() {
 		pannel = GetComponent<aGUIPannel>();
 		pannel.InstantDeActivate();
+		if(backgroundRenederer != null) backgroundAlpha = backgroundRenederer.color.a;
 
 	}
 	
 	public void SlideIn() {
 		if(backgroundRenederer != null) {
+			StopAllCoroutines();
 			StartCoroutine(FadeOutGame());
 		}
 		
@@ -27,6 +30,7 @@ public class aGUIInGameSlideMenu : MonoBehaviour {
 	
 	public void SlideOut() {
 		if(backgroundRenederer != null) {
+			StopAllCoroutines();
 			StartCoroutine(FadeInGame());
 		}
 		
@@ -35,7 +39,7 @@ public class aGUIInGameSlideMenu : MonoBehaviour {
 	
 	//so FADE an alpha value from background sprite render ... 
 	public IEnumerator FadeOutGame () {
-		float destApha = backgroundRenederer.color.a;
+		float destApha = backgroundAlpha;
 		Color coolor = backgroundRenederer.color;
 		
 		float elapsed = 0;
@@ -56,7 +60,7 @@ public class aGUIInGameSlideMenu : MonoBehaviour {
 	}
 
 	public IEnumerator FadeInGame () {
-		float origApha = backgroundRenederer.color.a;
+		float origApha = backgroundAlpha;
 		Color coolor = backgroundRenederer.color;
 		
 		float elapsed = 0;

@@ -155,6 +155,9 @@ public class CampaignMenuTests
 		Play.Do("set SceneManager.MaxAvailableLevel 2", "call Th4_UIManager.CloseMenu", Click(recZone), "wait 1");
 		Assert.Equal(GameMenus.Progress, SceneManager.CurrentMenu);
 		Assert.True(Th4.progressCanvas.enabled && Object.FindObjectOfType<ProgressMenu>().GetComponent<aGUIPannel>().pannelActive);
+		SpriteRenderer fade = Object.FindObjectOfType<ProgressMenu>().GetComponent<aGUIInGameSlideMenu>().backgroundRenederer;
+		Play.Do(Click(Area<ProgressMenu>(0)), "frames 10", Click(recZone), "wait 1");   // back before the fade-out has ended
+		Assert.True(fade.enabled && fade.color.a == 1);
 		Assert.Equal("Next level", Th4.levelTypeSpecificProgressButtonText.text);
 		Play.Do("call Th4_UIManager.NextContextSpecificStep");
 		Assert.Equal(GameMenus.None, SceneManager.CurrentMenu);
