@@ -252,9 +252,9 @@ public class aGUI {
 			  	break;
 		
 			case EventType.MouseUp:
-			  	if (hover && active) {
+			  	if (active) {
 					GUIUtility.hotControl = 0;
-					return true;
+					return hover;
 			  	}
 			  	break;
 	    }
