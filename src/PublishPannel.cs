@@ -178,13 +178,23 @@ public class PublishPannel : MonoBehaviour {
         HttpWebResponse webResponse = webReq.GetResponse() as HttpWebResponse;
         Stream sourceStream = webResponse.GetResponseStream();
         byte[] byteData = new byte[MAX_RESPONSE_BYTES];
-        System.IAsyncResult readResult = sourceStream.BeginRead(byteData, 0, byteData.Length, null, SceneManager.Instance.cLevelName);
-        while (!readResult.IsCompleted)
+        int totalRead = 0;
+        while (totalRead < byteData.Length && (webResponse.ContentLength < 0 || totalRead < webResponse.ContentLength))
         {
-            yield return 0;
+            System.IAsyncResult readResult = sourceStream.BeginRead(byteData, totalRead, byteData.Length - totalRead, null, SceneManager.Instance.cLevelName);
+            while (!readResult.IsCompleted)
+            {
+                yield return 0;
+            }
+            int bytesRead = sourceStream.EndRead(readResult);
+            if (bytesRead <= 0)
+            {
+                break;
+            }
+            totalRead += bytesRead;
         }
         string fullResponse = string.Empty;
-        for (int i = 0; i < webResponse.ContentLength; i++)
+        for (int i = 0; i < totalRead; i++)
         {
             fullResponse += (char)byteData[i];
         }
