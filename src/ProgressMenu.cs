@@ -197,13 +197,23 @@ public class ProgressMenu : MonoBehaviour
         HttpWebResponse webResponse = webReq.GetResponse() as HttpWebResponse;
         Stream sourceStream = webResponse.GetResponseStream();
         byte[] data = new byte[10000];
-        System.IAsyncResult readResult = sourceStream.BeginRead(data, 0, data.Length, null, SceneManager.Instance.cLevelName);
-        while (!readResult.IsCompleted)
+        int totalRead = 0;
+        while (totalRead < data.Length && (webResponse.ContentLength < 0 || totalRead < webResponse.ContentLength))
         {
-            yield return 0;
+            System.IAsyncResult readResult = sourceStream.BeginRead(data, totalRead, data.Length - totalRead, null, SceneManager.Instance.cLevelName);
+            while (!readResult.IsCompleted)
+            {
+                yield return 0;
+            }
+            int bytesRead = sourceStream.EndRead(readResult);
+            if (bytesRead <= 0)
+            {
+                break;
+            }
+            totalRead += bytesRead;
         }
         string fullResponse = string.Empty;
-        for (int i = 0; i < webResponse.ContentLength; i++)
+        for (int i = 0; i < totalRead; i++)
         {
             fullResponse += (char)data[i];
         }
