@@ -196,19 +196,33 @@ public class Th4_CLevelListManager : MonoBehaviour
             yield return 0;
         }
 
-        HttpWebResponse webResponse = webReq.GetResponse() as HttpWebResponse;
-
-        // turn response stream into multipart message parts
-        Stream sourceStream = webResponse.GetResponseStream();
+        HttpWebResponse webResponse;
         MemoryStream mStream = new MemoryStream();
-        // cold start the message by adding a content-type header to trick it into recognizing MIME
-        string s = "Content-Type: " + webResponse.GetResponseHeader("Content-Type") + '\n' + '\n';
-        foreach (char c in s.ToCharArray())
+        try
         {
-            mStream.WriteByte((byte)c);
-        }
+            webResponse = webReq.GetResponse() as HttpWebResponse;
 
-        sourceStream.CopyTo(mStream);
+            // turn response stream into multipart message parts
+            Stream sourceStream = webResponse.GetResponseStream();
+            // cold start the message by adding a content-type header to trick it into recognizing MIME
+            string s = "Content-Type: " + webResponse.GetResponseHeader("Content-Type") + '\n' + '\n';
+            foreach (char c in s.ToCharArray())
+            {
+                mStream.WriteByte((byte)c);
+            }
+
+            sourceStream.CopyTo(mStream);
+        }
+        catch (Exception)   // an error status, or the network failing while the reply is read
+        {
+            if (startAt == 0)
+            {
+                Show();
+                aPopupNotification.CloseNotification();
+            }
+            fetchingNewRows = false;
+            yield break;
+        }
 
         mStream.Seek(0, SeekOrigin.Begin);
         SharpMimeMessage msg = new SharpMimeMessage(mStream);
