@@ -93,7 +93,7 @@ public class PublishPannel : MonoBehaviour {
         levelName = "New Name";
         ownerName = "New Owner Name";
     }
-    void OnDisable()
+    void OnDestroy()
     {
         SceneManager.menuChangeProcessor -= HandleMenuChange;
     }

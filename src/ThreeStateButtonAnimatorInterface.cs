@@ -17,7 +17,7 @@ public class ThreeStateButtonAnimatorInterface : UIBehaviour, IPointerUpHandler,
 	
 	void OnValidate()
 	{
-		myAnimator.logWarnings = false;
+		if(myAnimator != null) myAnimator.logWarnings = false;
 	}
 
 	void Reset()
