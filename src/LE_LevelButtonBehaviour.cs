@@ -32,7 +32,7 @@ public class LE_LevelButtonBehaviour : MonoBehaviour {
 	public void OnToggleStatusChanged () {
 		if(myToggle.isOn != oldToggleStatus) {
 			if(myToggle.isOn == true) {
-				LE_SaveMenuManager.Instance.levelNameText.GetComponent<InputField>().value = levelText.text;
+				LE_SaveMenuManager.Instance.levelNameText.GetComponent<InputField>().text = levelText.text;
 				LE_SaveMenuManager.selectedLevel = this;
 			}
 

@@ -134,6 +134,10 @@ public class LE_SaveMenuManager : MonoBehaviour {
 	}
 
 	public void LoadLevel() {
+		if(selectedLevel == null) {
+			return;
+		}
+
 		using(System.IO.FileStream fs = System.IO.File.Open(SceneManager.levelFolder + "/" + selectedLevel.levelText.text, System.IO.FileMode.Open)) {
 			CommunityLevel level = fs.ReadComunityLevel();
 			
@@ -149,6 +153,8 @@ public class LE_SaveMenuManager : MonoBehaviour {
 		if(selectedLevel != null) {
 			levelThumbnails.Remove(selectedLevel.levelText.text);
 			LevelEditorManager.Instance.DeleteLevel(selectedLevel.levelText.text);
+			selectedLevel.myToggle.isOn = false;
+			selectedLevel = null;
 			UpdateLevelButtons();
 		}
 	}

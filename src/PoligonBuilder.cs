@@ -914,7 +914,7 @@ public class PoligonBuilder : MonoBehaviour {
 		{
 			Populate_Polys_Recursive(vertices, polyLines, result, pLC);
 		}
-		if(result.Polygons.ElementAt(0).Holes != null)
+		if(result.Polygons.Any() && result.Polygons.ElementAt(0).Holes != null)
 		{
 			Debug.Log("Polygon 0 has "+result.Polygons.ElementAt(0).Holes.Count + " holes");
 		}

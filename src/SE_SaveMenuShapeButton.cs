@@ -33,7 +33,7 @@ public class SE_SaveMenuShapeButton : MonoBehaviour {
 		if(myToggle.isOn != oldToggleStatus) {
 			if(myToggle.isOn) {
 				SE_SaveMenuManager.Instance.shapeNameText.text = buttonText.text;
-				SE_SaveMenuManager.Instance.shapeNameText.GetComponent<InputField>().value = buttonText.text;
+				SE_SaveMenuManager.Instance.shapeNameText.GetComponent<InputField>().text = buttonText.text;
 				SE_SaveMenuManager.selectedShape = this;
 			}
 			oldToggleStatus = myToggle.isOn;

@@ -283,6 +283,9 @@ public class ShapeEditorManager : MonoBehaviour
 	
 	void ProcessTouches()
 	{
+		if (brush == null)
+			return;
+
 		if (Input.touches.Length > 1)
 		{
 			if (Input.touches[1].phase == TouchPhase.Began)
@@ -523,6 +526,7 @@ public class ShapeEditorManager : MonoBehaviour
 		
 		shapeComponenets.Clear();
         componendBlockIDs.Clear();
+		brush = null;
 		VectorLine.Destroy(contour);
 		contour.Clear();
 		if (onCompListChanged != null)

@@ -54,6 +54,7 @@ public class EditorTests
 	{
 		string data = Play.Start(2);
 		Do("frames 8");
+		Assert.DoesNotContain("Exception", Do("platform Android", "touch 0 Began 640 360", "frames 1", "touch 0 Ended 640 360", "frames 1", "platform WindowsEditor"));
 		ShapeEditorManager se = ShapeEditorManager.Instance;
 		Assert.All(se.buildingBlocks, m => Assert.True(File.Exists(Path.Combine(data, "MyShapesThumbnails", m.name))));
 		Assert.Equal(4, Play.Count<SE_ShapeButtonBehaviour>());
@@ -65,7 +66,7 @@ public class EditorTests
 		Near(new Vector3(2, 1.5f, 1), se.shapeComponenets[0].transform.localScale);
 		Assert.Equal(10, se.shapeComponenets[0].transform.eulerAngles.z, 1);
 		Assert.Equal(2, Play.Count<SE_ComponentButtonBehaviour>());
-		Do("call ShapeEditorManager.ClearShape", "frames 1");
+		Assert.DoesNotContain("Exception", Do("call ShapeEditorManager.ClearShape", "frames 1", "call ShapeEditorManager.RemoveCurrentElement"));
 		Assert.Empty(se.shapeComponenets);
 		Assert.Equal(0, Play.Count<SE_ComponentButtonBehaviour>());
 	}
@@ -153,6 +154,7 @@ public class EditorTests
 		string data = Play.Start(1);
 		Do("set LE_InGameGUIManager.multiSelectToggle.isOn true", "clickw -3 1", "set LE_InGameGUIManager.multiSelectToggle.isOn false",
 			SaveLevelAs("Alpha"), Drag(0, "0 0", "2 -2"), SaveLevelAs("Beta"), "call LevelEditorManager.OpenSavePannel", "frames 1");
+		Assert.DoesNotContain("Exception", Do("call LE_SaveMenuManager.LoadLevel"));   // nothing chosen yet
 		Assert.True(File.Exists(Path.Combine(data, "Clevels", "Alpha")) && File.Exists(Path.Combine(data, "LevelThumbnails", "Alpha")));
 		LE_LevelButtonBehaviour[] buttons = UnityEngine.Object.FindObjectsOfType<LE_LevelButtonBehaviour>();
 		Assert.Equal(new[] { "Alpha", "Beta" }, buttons.Select(b => b.levelText.text));
@@ -206,7 +208,7 @@ public class EditorTests
 	[Fact]
 	public void LevelSaveMenuReusesButtonsWhenTheListShrinks()
 	{
-		Play.Start(1);
+		string data = Play.Start(1);
 		Do(SaveLevelAs("A"), SaveLevelAs("B"), SaveLevelAs("C"), SaveLevelAs("D"), "call LevelEditorManager.OpenSavePannel", "frames 1");
 		LE_LevelButtonBehaviour last = UnityEngine.Object.FindObjectsOfType<LE_LevelButtonBehaviour>()[3];
 		Vector3 place = last.transform.position;
@@ -216,6 +218,8 @@ public class EditorTests
 		Assert.True(last.gameObject.activeSelf);
 		Assert.Equal("E", last.levelText.text);
 		Assert.Equal(place, last.transform.position);
+		Do("call LE_SaveMenuManager.DeleteLevel");   // D was deleted; E, now on its button, was not chosen
+		Assert.True(File.Exists(Path.Combine(data, "Clevels", "E")));
 	}
 
 	// On a fresh data folder the personal list opens empty.

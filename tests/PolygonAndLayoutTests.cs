@@ -39,6 +39,7 @@ public class PolygonAndLayoutTests
 		System.Func<PolygonSet> set = () => F<PolygonSet>(pb, "polySet");
 		Play.Do("clickw -3 -3", "clickw 3 -3");
 		Assert.Null(mesh());
+		Assert.DoesNotContain("Exception", Play.Do("gui Mesh To PolySet", "frames 1"));   // no outline yet
 		Play.Do("clickw 3 3");
 		Assert.Equal(18f, Area(mesh()), 3);
 		Play.Do("clickw -3 3", "gui Add new Hole", "frames 1", "clickw -1 -1", "clickw 1 -1", "clickw 0 1");
