@@ -772,7 +772,7 @@ public class PoligonBuilder : MonoBehaviour {
 						}
 						else
 						{
-							newPolyLine[newPolyLine.Count-1].y = currentPair.y;
+							newPolyLine[newPolyLine.Count-1] = new Pair(newPolyLine[newPolyLine.Count-1].x, currentPair.y);
 						}
 					}
 					else
@@ -832,7 +832,7 @@ public class PoligonBuilder : MonoBehaviour {
 				{
 					if((vertices[newPolyLine[i].x]-vertices[newPolyLine[i].y]).magnitude < minNonZeroDelta)
 					{
-						newPolyLine[(i+1)%newPolyLine.Count].x = newPolyLine[i].x;
+						newPolyLine[(i+1)%newPolyLine.Count] = new Pair(newPolyLine[i].x, newPolyLine[(i+1)%newPolyLine.Count].y);
 						newPolyLine.RemoveAt(i);
 						retry = true;
 					}
@@ -847,7 +847,7 @@ public class PoligonBuilder : MonoBehaviour {
 				{
 					if(Math3D.PointsAreColinear(vertices[newPolyLine[i].x],vertices[newPolyLine[i].y], vertices[newPolyLine[i-1].x]))
 					{
-						newPolyLine[i-1].y = newPolyLine[i].y;
+						newPolyLine[i-1] = new Pair(newPolyLine[i-1].x, newPolyLine[i].y);
 						newPolyLine.RemoveAt(i);
 						retry = true;
 					}

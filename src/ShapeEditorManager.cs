@@ -177,7 +177,7 @@ public class ShapeEditorManager : MonoBehaviour
 		if (GUIUtility.hotControl != 0)
 			return;
 		
-		if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(0))
+		if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.touches.Length > 0 ? 0 : -1))
 			return;
 		
 		if (CurrentGUIMode != ShapeEditorManager.GUIMode.InGame)
@@ -385,6 +385,7 @@ public class ShapeEditorManager : MonoBehaviour
 		PolygonSet simplePoly = PoligonBuilder.Mesh2PolySet(combinedMesh);
 		combinedMesh = PoligonBuilder.PolySetToMesh(simplePoly);
 		
+		shapeName = Path.GetFileName(shapeName);
 		int existingIndex = buildingBlocks.FindIndex(m => m.name == shapeName);
 		while( (existingIndex >= 0 && existingIndex < hardCodedShapeCount) || componendBlockIDs.Contains(existingIndex))
 		{
@@ -437,6 +438,7 @@ public class ShapeEditorManager : MonoBehaviour
 			RenderTexture.active = previousTexture;
 
 			pngImage = png.EncodeToJPG();
+			Destroy(png);
 			fs.Write(pngImage, 0, pngImage.Length);
 			fs.Close();
 		}
