@@ -177,7 +177,7 @@ public class ShapeEditorManager : MonoBehaviour
 		if (GUIUtility.hotControl != 0)
 			return;
 		
-		if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(0))
+		if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.touches.Length > 0 ? 0 : -1))
 			return;
 		
 		if (CurrentGUIMode != ShapeEditorManager.GUIMode.InGame)
@@ -283,6 +283,9 @@ public class ShapeEditorManager : MonoBehaviour
 	
 	void ProcessTouches()
 	{
+		if (brush == null)
+			return;
+
 		if (Input.touches.Length > 1)
 		{
 			if (Input.touches[1].phase == TouchPhase.Began)
@@ -382,6 +385,7 @@ public class ShapeEditorManager : MonoBehaviour
 		PolygonSet simplePoly = PoligonBuilder.Mesh2PolySet(combinedMesh);
 		combinedMesh = PoligonBuilder.PolySetToMesh(simplePoly);
 		
+		shapeName = Path.GetFileName(shapeName);
 		int existingIndex = buildingBlocks.FindIndex(m => m.name == shapeName);
 		while( (existingIndex >= 0 && existingIndex < hardCodedShapeCount) || componendBlockIDs.Contains(existingIndex))
 		{
@@ -434,6 +438,7 @@ public class ShapeEditorManager : MonoBehaviour
 			RenderTexture.active = previousTexture;
 
 			pngImage = png.EncodeToJPG();
+			Destroy(png);
 			fs.Write(pngImage, 0, pngImage.Length);
 			fs.Close();
 		}
@@ -523,6 +528,7 @@ public class ShapeEditorManager : MonoBehaviour
 		
 		shapeComponenets.Clear();
         componendBlockIDs.Clear();
+		brush = null;
 		VectorLine.Destroy(contour);
 		contour.Clear();
 		if (onCompListChanged != null)
