@@ -153,7 +153,7 @@ public class LevelEditorManager : MonoBehaviour {
 		}
 		if(GUIUtility.hotControl != 0)
 			return;
-		if(EventSystem.current != null && EventSystem.current.IsPointerOverGameObject(0))
+		if(EventSystem.current != null && EventSystem.current.IsPointerOverGameObject(Input.touches.Length > 0 ? 0 : -1))
 			return;
 
 		if(Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor ||
@@ -287,6 +287,7 @@ public class LevelEditorManager : MonoBehaviour {
 	// Writes the scene's level to levelFolder/levelName and its thumbnail to
 	// levelThumbnailFolder/levelName, as every level list shows one.
 	public void SaveLevelAs(string levelName) {
+		levelName = Path.GetFileName(levelName);   // a name, not a path: it stays in the level folders
 		if(string.IsNullOrEmpty(levelName)) {
 			Debug.LogWarning("A level needs a name to be saved");
 			return;
@@ -305,7 +306,9 @@ public class LevelEditorManager : MonoBehaviour {
 		shot.ReadPixels(new Rect(0, 0, shot.width, shot.height), 0, 0);
 		shot.Apply();
 		RenderTexture.active = previousTexture;
-		return shot.EncodeToJPG();
+		byte[] jpg = shot.EncodeToJPG();
+		Destroy(shot);
+		return jpg;
 	}
 
 	public void DeleteLevel(string levelName) {

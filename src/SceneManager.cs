@@ -373,7 +373,7 @@ public class SceneManager : MonoBehaviour {
 	}
 	void Update() {
 		if(!BuildMode && SelectedTool != ToolType.CameraOps) return;
-		if( UnityEngine.GUIUtility.hotControl!=0 || EventSystem.current.IsPointerOverGameObject(0) ) return;
+		if( UnityEngine.GUIUtility.hotControl!=0 || EventSystem.current.IsPointerOverGameObject(Input.touches.Length > 0 ? 0 : -1) ) return;
 		if(
 					Application.platform == RuntimePlatform.OSXEditor
 			|| Application.platform == RuntimePlatform.OSXPlayer

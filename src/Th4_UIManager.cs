@@ -99,9 +99,9 @@ public class Th4_UIManager : MonoBehaviour {
 		if (PlayerPrefs.HasKey ("CommunityPlayerName")) {
 			// Restores the name that NextContextSpecificStep saved before the last personal level
 			// upload; otherwise a default fills the field.
-			playerNameField.value = PlayerPrefs.GetString ("CommunityPlayerName");
+			playerNameField.text = PlayerPrefs.GetString ("CommunityPlayerName");
 		} else {
-			playerNameField.value = "Player 1";
+			playerNameField.text = "Player 1";
 		}
 
 	}
@@ -475,7 +475,7 @@ public class Th4_UIManager : MonoBehaviour {
 			break;
 			
 		case LevelTypeValue.Personal:
-			PlayerPrefs.SetString ("CommunityPlayerName", playerNameField.value);
+			PlayerPrefs.SetString ("CommunityPlayerName", playerNameField.text);
 			StartCoroutine (SubmitLevel ());
 			break;
 		}
@@ -608,7 +608,7 @@ public class Th4_UIManager : MonoBehaviour {
 		
 		Dictionary<string, object> postParameters = new Dictionary<string, object>();
 		postParameters.Add ("deviceName", SystemInfo.deviceUniqueIdentifier);
-		postParameters.Add ("playerName", playerNameField.value);
+		postParameters.Add ("playerName", playerNameField.text);
 		postParameters.Add ("levelName", SceneManager.Instance.cLevelName);
 		postParameters.Add ("levelData", new FormUpload.FileParameter(data, "levelData", "application/octet-stream"));
 		postParameters.Add ("levelScreenshot", new FormUpload.FileParameter(imageData, "levelScreenshot", "application/octet-stream"));

@@ -125,7 +125,7 @@ public class CommunityTests : IClassFixture<CommunityServerFixture>
 			"call Th4_UIManager.OpenCommunityMenu", "call Th4_UIManager.OpenPLevels", "frames 2", "call Th4_IGPLevelButtonBehave.LoadMe");
 		Play.Do(RecordZone, "wait 1");
 		Assert.Equal("Publish level", Get("Th4_UIManager.levelTypeSpecificProgressButtonText.text"));
-		Play.Do("set Th4_UIManager.playerNameField.value Ann", "call Th4_UIManager.NextContextSpecificStep");
+		Play.Do("set Th4_UIManager.playerNameField.text Ann", "call Th4_UIManager.NextContextSpecificStep");
 		Assert.Equal(Stored, Answer());
 		Assert.Equal("Ann", PlayerPrefs.GetString("CommunityPlayerName"));
 

@@ -154,7 +154,6 @@ namespace UnityEngine.UI
 		[SerializeField] Text m_TextComponent;
 		[SerializeField] string m_Text = "";
 		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
-		[Obsolete("value is the old name of text")] public string value { get { return text; } set { text = value; } }
 		// Setting the text shows it in the label (the text component, else a Text on the same object).
 		public string text
 		{
