@@ -22,7 +22,7 @@ public class AnchorHintBehaviour : MonoBehaviour {
 					renderer.enabled = true;
 					break;
 				case State.SquareObjective:
-					GetComponent<SpriteRenderer>().sprite = SceneManager.ToolPrefabs[5].GetComponent<SpriteRenderer>().sprite;
+					GetComponent<SpriteRenderer>().sprite = SceneManager.ToolPrefabs[(int)ToolType.ObjectiveWheel].GetComponent<SpriteRenderer>().sprite;
 					GetComponent<SpriteRenderer>().sortingOrder = 20;
 					transform.localScale = SceneManager.Instance.selectionHint.transform.localScale;
 					break;
@@ -37,7 +37,7 @@ public class AnchorHintBehaviour : MonoBehaviour {
 					renderer.enabled = false;
 					break;
 				case State.SquareObjective:
-					GetComponent<SpriteRenderer>().sprite = SceneManager.ToolPrefabs[6].GetComponent<SpriteRenderer>().sprite;
+					GetComponent<SpriteRenderer>().sprite = SceneManager.ToolPrefabs[(int)ToolType.ObjectiveRect].GetComponent<SpriteRenderer>().sprite;
 					renderer.material.color = SceneManager.Theme.hintTint;
 					GetComponent<SpriteRenderer>().sortingOrder = 1;
 					temp_v3 = transform.localScale;

@@ -236,15 +236,15 @@ public class GUIManager : MonoBehaviour {
 		aGUI.AlignVisualObjectToCamera(undoIcon.transform.parent.gameObject,GUICam,aGUI.HAlign.Center,aGUI.VAlign.Bottom,Vector2.right * 0.5f);
         
 		dragRects = new Rect[3];
-		Vector3 v = GUICam.WorldToScreenPoint(wheelIconRenderer.transform.parent.parent.parent.renderer.bounds.min);
-		Vector3 w = GUICam.WorldToScreenPoint(wheelIconRenderer.transform.parent.parent.parent.renderer.bounds.max);
-		dragRects[0] = new Rect(v.x,v.y,(w - v).x,(w - v).y);
-		v = GUICam.WorldToScreenPoint(beamIconRenderer.transform.parent.parent.parent.renderer.bounds.min);
-		w = GUICam.WorldToScreenPoint(beamIconRenderer.transform.parent.parent.parent.renderer.bounds.max);
-		dragRects[1] = new Rect(v.x,v.y,(w - v).x,(w - v).y);
-		v = GUICam.WorldToScreenPoint(positioningIconRenderer.transform.parent.parent.parent.renderer.bounds.min);
-		w = GUICam.WorldToScreenPoint(positioningIconRenderer.transform.parent.parent.parent.renderer.bounds.max);
-		dragRects[2] = new Rect(v.x,v.y,(w - v).x,(w - v).y);
+		Vector3 screenMin = GUICam.WorldToScreenPoint(wheelIconRenderer.transform.parent.parent.parent.renderer.bounds.min);
+		Vector3 screenMax = GUICam.WorldToScreenPoint(wheelIconRenderer.transform.parent.parent.parent.renderer.bounds.max);
+		dragRects[(int)TouchingWhat.Wheel] = new Rect(screenMin.x,screenMin.y,(screenMax - screenMin).x,(screenMax - screenMin).y);
+		screenMin = GUICam.WorldToScreenPoint(beamIconRenderer.transform.parent.parent.parent.renderer.bounds.min);
+		screenMax = GUICam.WorldToScreenPoint(beamIconRenderer.transform.parent.parent.parent.renderer.bounds.max);
+		dragRects[(int)TouchingWhat.Beam] = new Rect(screenMin.x,screenMin.y,(screenMax - screenMin).x,(screenMax - screenMin).y);
+		screenMin = GUICam.WorldToScreenPoint(positioningIconRenderer.transform.parent.parent.parent.renderer.bounds.min);
+		screenMax = GUICam.WorldToScreenPoint(positioningIconRenderer.transform.parent.parent.parent.renderer.bounds.max);
+		dragRects[(int)TouchingWhat.Position] = new Rect(screenMin.x,screenMin.y,(screenMax - screenMin).x,(screenMax - screenMin).y);
 
 		wheelButtonBounds = aGUI.GetHierachyBounds(wheelIconRenderer.transform.parent.parent.parent.gameObject);
 

@@ -224,13 +224,13 @@ public class InGameUIManager : MonoBehaviour
 
     public void SwitchSelectedBeam()
     {
-        SceneManager.SelectedTool = (ToolType)((SelectedBeamTool == ToolType.SolidBeam) ? ToolType.WaterBeam : ToolType.SolidBeam);
+        SceneManager.SelectedTool = (SelectedBeamTool == ToolType.SolidBeam) ? ToolType.WaterBeam : ToolType.SolidBeam;
         beamToggle.GetComponent<ToggleDropdownBehaviour>().HandleClick(null);
     }
 
     public void SwitchSelectedPlacementTool()
     {
-        SceneManager.SelectedTool = (ToolType)((SelectedPositioningTool == ToolType.Delete) ? ToolType.Move : ToolType.Delete);
+        SceneManager.SelectedTool = (SelectedPositioningTool == ToolType.Delete) ? ToolType.Move : ToolType.Delete;
         placementToggle.animator.SetTrigger("ReSelect");
     }
 

@@ -31,14 +31,14 @@ public class MainGameManager : MonoBehaviour
             if (File.Exists(Application.persistentDataPath + "/contraption.data"))
             {
                 SceneManager.Instance.ClearCogs();
-                using (FileStream sr = new FileStream(Application.persistentDataPath + "/contraption.data", FileMode.Open, FileAccess.Read))
+                using (FileStream fs = new FileStream(Application.persistentDataPath + "/contraption.data", FileMode.Open, FileAccess.Read))
                 {
                     // The whole file is buffered, then copied into a new MemoryStream that
                     // LoadContraption reads after the using block has closed the file.
-                    byte[] ba = new byte[sr.Length];
-                    sr.Read(ba, 0, (int)sr.Length);
+                    byte[] bytes = new byte[fs.Length];
+                    fs.Read(bytes, 0, (int)fs.Length);
                     SceneManager.Instance.stream = new MemoryStream();
-                    SceneManager.Instance.stream.Write(ba, 0, (int)sr.Length);
+                    SceneManager.Instance.stream.Write(bytes, 0, (int)fs.Length);
                 }
                 SceneManager.Instance.LoadContraption();
 
@@ -83,15 +83,15 @@ public class MainGameManager : MonoBehaviour
                 // game-music menus doesn't restart the track.
                 if (aSource.clip != SceneManager.Theme.gameMusic)
                 {
-                    aSource.clip = (AudioClip)SceneManager.Theme.gameMusic;
+                    aSource.clip = SceneManager.Theme.gameMusic;
                     aSource.Play();
                 }
-                SceneManager.Instance.GetComponent<AudioSource>().clip = (AudioClip)SceneManager.Theme.gameMusic;
+                SceneManager.Instance.GetComponent<AudioSource>().clip = SceneManager.Theme.gameMusic;
                 break;
             default:
                 if ( aSource.clip != SceneManager.Theme.menuMusic)
                 {
-                    aSource.clip = (AudioClip)SceneManager.Theme.menuMusic;
+                    aSource.clip = SceneManager.Theme.menuMusic;
                     aSource.Play();
                 }
                 break;

@@ -172,21 +172,21 @@ public class SceneManager : MonoBehaviour {
 			if(value != instance.theme && value != null) {
 				instance.theme = value;
 				
-				ToolPrefabs[3].GetComponent<SpriteRenderer>().sprite = value.waterBeamSprites[0];
-				GameObject temp = Object.Instantiate(ToolPrefabs[3]) as GameObject;
+				ToolPrefabs[(int)ToolType.WaterBeam].GetComponent<SpriteRenderer>().sprite = value.waterBeamSprites[0];
+				GameObject temp = Object.Instantiate(ToolPrefabs[(int)ToolType.WaterBeam]) as GameObject;
 				BoxCollider2D normalScaleCollider = temp.GetComponent<BoxCollider2D>();
 				DestroyImmediate(normalScaleCollider);
-				normalScaleCollider = ToolPrefabs[3].GetComponent<BoxCollider2D>();
+				normalScaleCollider = ToolPrefabs[(int)ToolType.WaterBeam].GetComponent<BoxCollider2D>();
 				BoxCollider2D newCollider = temp.AddComponent<BoxCollider2D>();
 				normalScaleCollider.center = newCollider.center;
 				normalScaleCollider.size = newCollider.size;
 				DestroyImmediate(temp);
 				
-				ToolPrefabs[4].GetComponent<SpriteRenderer>().sprite = value.solidBeamSprite;
-				temp = Object.Instantiate(ToolPrefabs[4]) as GameObject;
+				ToolPrefabs[(int)ToolType.SolidBeam].GetComponent<SpriteRenderer>().sprite = value.solidBeamSprite;
+				temp = Object.Instantiate(ToolPrefabs[(int)ToolType.SolidBeam]) as GameObject;
 				normalScaleCollider = temp.GetComponent<BoxCollider2D>();
 				DestroyImmediate(normalScaleCollider);
-				normalScaleCollider = ToolPrefabs[4].GetComponent<BoxCollider2D>();
+				normalScaleCollider = ToolPrefabs[(int)ToolType.SolidBeam].GetComponent<BoxCollider2D>();
 				newCollider = temp.AddComponent<BoxCollider2D>();
 				normalScaleCollider.center = newCollider.center;
 				normalScaleCollider.size = newCollider.size;
@@ -352,7 +352,7 @@ public class SceneManager : MonoBehaviour {
 		ApplyTheme();
 		CameraMaxZoomOut();
 		SelectedTool = ToolType.CameraOps;
-		fingerCam.orthographicSize = ToolPrefabs[0].renderer.bounds.size.y;
+		fingerCam.orthographicSize = ToolPrefabs[(int)ToolType.Wheel1].renderer.bounds.size.y;
 		updatedBeamsThisFrame = new List<HingeBehaviour>();
 		touchBegan = false;
 		undoStack = new Stack<MemoryStream>();
@@ -824,13 +824,13 @@ public class SceneManager : MonoBehaviour {
 			}
 		}
 		// Beams can have different heights and we need hitBoxes to match the visible graphics, so, manipulating the boxCollider of our prefabs directly
-		toolPrefabs[4].GetComponent<HingeBehaviour>().spriteHolder.sprite = Theme.solidBeamSprite;
-		toolPrefabs[3].GetComponent<HingeBehaviour>().spriteHolder.sprite = Theme.waterBeamSprites[0];
-		toolPrefabs[5].GetComponent<SpriteRenderer>().sprite = Theme.objectiveWheelSprite;
-		toolPrefabs[6].GetComponent<SpriteRenderer>().sprite = Theme.objectiveRectangleSprite;
-		float specBoxHeight = toolPrefabs[4].GetComponent<HingeBehaviour>().spriteHolder.renderer.bounds.size.y;
-		((BoxCollider2D) toolPrefabs[4].collider2D).size = new Vector2(((BoxCollider2D) toolPrefabs[4].collider2D).size.x, specBoxHeight / toolPrefabs[4].GetComponent<HingeBehaviour>().spriteHolder.transform.localScale.y);
-		((BoxCollider2D) toolPrefabs[3].collider2D).size = new Vector2(((BoxCollider2D) toolPrefabs[3].collider2D).size.x, specBoxHeight / toolPrefabs[3].GetComponent<HingeBehaviour>().spriteHolder.transform.localScale.y);
+		toolPrefabs[(int)ToolType.SolidBeam].GetComponent<HingeBehaviour>().spriteHolder.sprite = Theme.solidBeamSprite;
+		toolPrefabs[(int)ToolType.WaterBeam].GetComponent<HingeBehaviour>().spriteHolder.sprite = Theme.waterBeamSprites[0];
+		toolPrefabs[(int)ToolType.ObjectiveWheel].GetComponent<SpriteRenderer>().sprite = Theme.objectiveWheelSprite;
+		toolPrefabs[(int)ToolType.ObjectiveRect].GetComponent<SpriteRenderer>().sprite = Theme.objectiveRectangleSprite;
+		float specBoxHeight = toolPrefabs[(int)ToolType.SolidBeam].GetComponent<HingeBehaviour>().spriteHolder.renderer.bounds.size.y;
+		((BoxCollider2D) toolPrefabs[(int)ToolType.SolidBeam].collider2D).size = new Vector2(((BoxCollider2D) toolPrefabs[(int)ToolType.SolidBeam].collider2D).size.x, specBoxHeight / toolPrefabs[(int)ToolType.SolidBeam].GetComponent<HingeBehaviour>().spriteHolder.transform.localScale.y);
+		((BoxCollider2D) toolPrefabs[(int)ToolType.WaterBeam].collider2D).size = new Vector2(((BoxCollider2D) toolPrefabs[(int)ToolType.WaterBeam].collider2D).size.x, specBoxHeight / toolPrefabs[(int)ToolType.WaterBeam].GetComponent<HingeBehaviour>().spriteHolder.transform.localScale.y);
 		backgroundZone.GetComponent<MeshRenderer>().material.mainTexture = Theme.backgroundTexture;
 		
 		aGUI.clickClip = Theme.clickSound;
@@ -857,57 +857,57 @@ public class SceneManager : MonoBehaviour {
 			Camera.main.orthographicSize = temp_v3.x / 2 / Camera.main.aspect;
 	}
 	public List<Collider2D> GetNearbyAnchors(Vector2 position, float radius) {
-		List<Collider2D> down = new List<Collider2D>();
-		float stdColliderRadius = ToolPrefabs[0].renderer.bounds.size.x / 2; // we'll be reusing this info, so, caching and determining it once
+		List<Collider2D> nearby = new List<Collider2D>();
+		float stdColliderRadius = ToolPrefabs[(int)ToolType.Wheel1].renderer.bounds.size.x / 2; // we'll be reusing this info, so, caching and determining it once
 		
 		foreach(var w in Wheels) {
 			if((position - (Vector2) w.transform.position).magnitude - stdColliderRadius < radius) {
-				down.Add(w.collider2D);
+				nearby.Add(w.collider2D);
 				for(i = 0; i < w.anchors.Count; i++) {
 					if(((Vector2)w.anchors[i].transform.position - position).magnitude < radius)
-						down.Add(w.anchors[i]);
+						nearby.Add(w.anchors[i]);
 				}
 			}
 		}
 		
-		stdColliderRadius = ToolPrefabs[5].renderer.bounds.size.x / 2; // pulling size out of objective wheel prefab since it is deciding factor. it does happen to also be the largest of these. so even they contain extra space, it will still come out on top
+		stdColliderRadius = ToolPrefabs[(int)ToolType.ObjectiveWheel].renderer.bounds.size.x / 2; // pulling size out of objective wheel prefab since it is deciding factor. it does happen to also be the largest of these. so even they contain extra space, it will still come out on top
 		foreach(var o in Objectives) {
 			switch (o.type) {
 				case ToolType.ObjectiveWheel:
 					if((position - (Vector2) o.transform.position).magnitude - stdColliderRadius < radius) {
-						down.Add(o.collider2D);
+						nearby.Add(o.collider2D);
 						for(i = 0; i < o.anchors.Count; i++) {
 							if(((Vector2)o.anchors[i].transform.position - position).magnitude < radius)
-								down.Add(o.anchors[i]);
+								nearby.Add(o.anchors[i]);
 						}
 					}
 				break;
 				case ToolType.ObjectiveRect:
 					if((position - (Vector2) o.transform.position).magnitude < radius)
-						down.Add(o.collider2D);
+						nearby.Add(o.collider2D);
 					for(i = 0; i < o.anchors.Count; i++) {
 						if(((Vector2) o.anchors[i].transform.position - position).magnitude < radius)
-							down.Add(o.anchors[i]);
+							nearby.Add(o.anchors[i]);
 					}
 				break;
 			}
 		}
 		foreach(var h in Beams) {
 			if(Math3D.PointToSegmentDistance(position, h.leftAnchor.position, h.rightAnchor.position) < radius) {
-				down.Add(h.collider2D);
+				nearby.Add(h.collider2D);
 				for(i = 0; i < h.anchors.Count; i++) {
 					if(((Vector2) h.anchors[i].transform.position - position).magnitude < radius)
-						down.Add(h.anchors[i]);
+						nearby.Add(h.anchors[i]);
 				}
 			}
 		}
 		
-		return down;
+		return nearby;
 	}
 	public Collider2D GetColliderAtPos(Vector3 inputPos) {
 		Collider2D targetCollider = null;
 		float minDist = float.MaxValue, currentDist;
-		float searchRadius = ToolPrefabs[0].renderer.bounds.size.x / 2; // make sure this radius is equal or smaller than the detection diameter of any object
+		float searchRadius = ToolPrefabs[(int)ToolType.Wheel1].renderer.bounds.size.x / 2; // make sure this radius is equal or smaller than the detection diameter of any object
 		
 		if(SelectedTool == ToolType.Move && toolBrush != null) {
 			searchRadius *= 0.3f;
