@@ -32,22 +32,22 @@ public abstract class CogBehaviour : MonoBehaviour {
 			result.Add(this);
 		}
 		float dist;
-		foreach (CogBehaviour c in connectedBeams) {
-			if (((HingeBehaviour)c).leftHinge.connectedBody == rigidbody2D) {
-				dist = (((HingeBehaviour)c).leftAnchor.position - transform.TransformPoint(localAnchor)).magnitude;
+		foreach (HingeBehaviour c in connectedBeams) {
+			if (c.leftHinge.connectedBody == rigidbody2D) {
+				dist = (c.leftAnchor.position - transform.TransformPoint(localAnchor)).magnitude;
 				if (dist < 0.01f && !result.Contains(c)) {
 					if (_debug)
-						Debug.Log("Adding " + ((HingeBehaviour)c).name + " to result arg of GetAllBeamsAnchoredOnMyPoint");
+						Debug.Log("Adding " + c.name + " to result arg of GetAllBeamsAnchoredOnMyPoint");
 					result.Add(c);
-					((HingeBehaviour)c).GetAllBeamsAnchoredOnMyPoint(((HingeBehaviour)c).leftAnchor.localPosition, result);
+					c.GetAllBeamsAnchoredOnMyPoint(c.leftAnchor.localPosition, result);
 				}
-			} else if (((HingeBehaviour)c).rightHinge.connectedBody == rigidbody2D) {
-				dist = (((HingeBehaviour)c).rightAnchor.position - transform.TransformPoint(localAnchor)).magnitude;
+			} else if (c.rightHinge.connectedBody == rigidbody2D) {
+				dist = (c.rightAnchor.position - transform.TransformPoint(localAnchor)).magnitude;
 				if (dist < 0.01f && !result.Contains(c)) {
 					if (_debug)
-						Debug.Log("Adding " + ((HingeBehaviour)c).name + " to result arg of GetAllBeamsAnchoredOnMyPoint");
+						Debug.Log("Adding " + c.name + " to result arg of GetAllBeamsAnchoredOnMyPoint");
 					result.Add(c);
-					((HingeBehaviour)c).GetAllBeamsAnchoredOnMyPoint(((HingeBehaviour)c).rightAnchor.localPosition, result);
+					c.GetAllBeamsAnchoredOnMyPoint(c.rightAnchor.localPosition, result);
 				}
 			}
 		}

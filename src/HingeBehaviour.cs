@@ -102,7 +102,7 @@ public class HingeBehaviour : CogBehaviour {
 						temp_v3 = transform.localScale;
 						temp_v3.x = relPosition.magnitude / (leftAnchor.localPosition - rightAnchor.localPosition).magnitude;
 						transform.localScale = temp_v3;
-						transform.position = basePoint + ((Vector3)relPosition.normalized * leftAnchor.localPosition.magnitude * transform.localScale.x);
+						transform.position = basePoint + (relPosition.normalized * leftAnchor.localPosition.magnitude * transform.localScale.x);
 					}
 				}
 			}
@@ -166,7 +166,7 @@ public class HingeBehaviour : CogBehaviour {
 			temp_v3 = transform.localScale;
 			temp_v3.x = relPosition.magnitude / (leftAnchor.localPosition - rightAnchor.localPosition).magnitude;
 			transform.localScale = temp_v3;
-			transform.position = leftBase + ((Vector3)relPosition.normalized * leftAnchor.localPosition.magnitude * transform.localScale.x);
+			transform.position = leftBase + (relPosition.normalized * leftAnchor.localPosition.magnitude * transform.localScale.x);
 		}
 		
 		foreach(HingeBehaviour connectedHinge in connectedBeams){
@@ -272,7 +272,7 @@ public class HingeBehaviour : CogBehaviour {
 		temp_v3 = transform.localScale;
 		temp_v3.x = relPosition.magnitude / (leftAnchor.localPosition - rightAnchor.localPosition).magnitude;
 		transform.localScale = temp_v3;
-		transform.position = leftBase + ((Vector3)relPosition.normalized * leftAnchor.localPosition.magnitude * transform.localScale.x);
+		transform.position = leftBase + (relPosition.normalized * leftAnchor.localPosition.magnitude * transform.localScale.x);
 
 		foreach(HingeBehaviour connectedHinge in connectedBeams){
 			if(SceneManager.Instance.hingesToMove.ContainsKey(connectedHinge) && connectedHinge.ConnectionState == BeamState.FullyConnected)
@@ -379,8 +379,7 @@ public class HingeBehaviour : CogBehaviour {
 		
 		if(rightHinge.connectedBody != null)
 		{
-			byte connectedID = (byte)SceneManager.Cogs.IndexOf(rightHinge.connectedBody.GetComponent<CogBehaviour>());
-			stream.WriteByte(connectedID);
+			stream.WriteByte((byte)SceneManager.Cogs.IndexOf(rightHinge.connectedBody.GetComponent<CogBehaviour>()));
 		}
 		else {
 			stream.WriteByte((byte)255);
@@ -397,30 +396,30 @@ public class HingeBehaviour : CogBehaviour {
 	public static BeamData Deserialize(ref System.IO.MemoryStream stream){
 		byte[] floatBuffer = new byte[4];
 		GameObject newHinge;
-		HingeBehaviour hingeConnection;
+		HingeBehaviour hinge;
 		
 		BeamData result = new BeamData();
 		
 		result.myCogId = SceneManager.Cogs.Count;
 		
 		newHinge = ObjectPoolManager.CreatePooled(SceneManager.ToolPrefabs[stream.ReadByte()],Vector3.zero,Quaternion.identity);
-		hingeConnection = newHinge.GetComponent<HingeBehaviour>();
+		hinge = newHinge.GetComponent<HingeBehaviour>();
 		
-		result.type = hingeConnection.type;
+		result.type = hinge.type;
 		
 		result.leftConnectedCogID = (byte)stream.ReadByte();
 		stream.Read(floatBuffer,0,4);
 		result.leftConnectedAnchor.x = System.BitConverter.ToSingle(floatBuffer,0);
 		stream.Read(floatBuffer,0,4);
 		result.leftConnectedAnchor.y = System.BitConverter.ToSingle(floatBuffer,0);
-		hingeConnection.ConnectLeftHinge(null,result.leftConnectedAnchor,ToolType.None);
+		hinge.ConnectLeftHinge(null,result.leftConnectedAnchor,ToolType.None);
 
 		result.rightConnectedCogID = (byte)stream.ReadByte();
 		stream.Read(floatBuffer,0,4);
 		result.rightConnectedAnchor.x = System.BitConverter.ToSingle(floatBuffer,0);
 		stream.Read(floatBuffer,0,4);
 		result.rightConnectedAnchor.y = System.BitConverter.ToSingle(floatBuffer,0);
-		hingeConnection.ConnectRightHinge(null,result.rightConnectedAnchor,ToolType.None);
+		hinge.ConnectRightHinge(null,result.rightConnectedAnchor,ToolType.None);
 		
 		return result;
 	}
@@ -669,7 +668,7 @@ public class HingeBehaviour : CogBehaviour {
 		}
 		
 		Vector2 currentPoint, nextPoint;
-		float lineThickness = SceneManager.ToolPrefabs[(int)type].GetComponent<HingeBehaviour>().spriteHolder.renderer.bounds.size.y / 2;
+		float halfLineThickness = SceneManager.ToolPrefabs[(int)type].GetComponent<HingeBehaviour>().spriteHolder.renderer.bounds.size.y / 2;
 		
 		foreach(Poly2Tri.Polygon pol in prop.polySet.Polygons){
 		
@@ -687,10 +686,10 @@ public class HingeBehaviour : CogBehaviour {
 					}
 					if(	Math3D.PointToSegmentDistance(currentPoint,
 					                               leftAnchor.transform.position,
-					                               rightAnchor.transform.position) < lineThickness ||
+					                               rightAnchor.transform.position) < halfLineThickness ||
 					    Math3D.PointToSegmentDistance(currentPoint,
 					                               leftAnchor.transform.position,
-					                               rightAnchor.transform.position) < lineThickness)
+					                               rightAnchor.transform.position) < halfLineThickness)
 					{
 						return true;
 					}
@@ -714,10 +713,10 @@ public class HingeBehaviour : CogBehaviour {
 					}
 					if(	Math3D.PointToSegmentDistance(currentPoint,
 					                               leftAnchor.transform.position,
-					                               rightAnchor.transform.position) < lineThickness ||
+					                               rightAnchor.transform.position) < halfLineThickness ||
 					    Math3D.PointToSegmentDistance(currentPoint,
 					                               leftAnchor.transform.position,
-					                               rightAnchor.transform.position) < lineThickness)
+					                               rightAnchor.transform.position) < halfLineThickness)
 					{
 						return true;
 					}
@@ -747,7 +746,7 @@ public class HingeBehaviour : CogBehaviour {
 		
 		transform.localScale = temp_v3;
 		
-		transform.position = leftAnchorVector + (Vector3)relativeVector.normalized * transform.localScale.x * leftAnchor.localPosition.magnitude;
+		transform.position = leftAnchorVector + relativeVector.normalized * transform.localScale.x * leftAnchor.localPosition.magnitude;
 		
 		SceneManager.Instance.updatedBeamsThisFrame.Add(this);
 		if(SceneManager.SelectedTool == ToolType.Move)

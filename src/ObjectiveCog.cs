@@ -86,18 +86,18 @@ public class ObjectiveCog : CogBehaviour //cant put forts on this class
 		// The type byte indexes SceneManager.ToolPrefabs, so it must match the order of that
 		// array.
 		ToolType t = (ToolType)stream.ReadByte();
-		byte[] t_array = new byte[4];
-		stream.Read(t_array,0,4);
-		float x = System.BitConverter.ToSingle(t_array,0);
-		stream.Read(t_array,0,4);
-		float y = System.BitConverter.ToSingle(t_array,0);
+		byte[] floatBuffer = new byte[4];
+		stream.Read(floatBuffer,0,4);
+		float x = System.BitConverter.ToSingle(floatBuffer,0);
+		stream.Read(floatBuffer,0,4);
+		float y = System.BitConverter.ToSingle(floatBuffer,0);
 		// The object is created before the scale floats are read; z is fixed at 0 for position and
 		// 1 for scale.
 		GameObject g = ObjectPoolManager.CreatePooled(SceneManager.ToolPrefabs[(int)t],new Vector3(x,y,0),Quaternion.identity);
-		stream.Read(t_array,0,4);
-		x = System.BitConverter.ToSingle(t_array,0);
-		stream.Read(t_array,0,4);
-		y = System.BitConverter.ToSingle(t_array,0);
+		stream.Read(floatBuffer,0,4);
+		x = System.BitConverter.ToSingle(floatBuffer,0);
+		stream.Read(floatBuffer,0,4);
+		y = System.BitConverter.ToSingle(floatBuffer,0);
 		g.transform.localScale = new Vector3(x,y,1);
 		return g.GetComponent<ObjectiveCog>();
 	}
@@ -134,19 +134,19 @@ public class ObjectiveCog : CogBehaviour //cant put forts on this class
 						return true;
 					// Corners are added in perimeter order, so each corner i and corner (i+1)%4
 					// form an edge, with i = 3 wrapping back to corner 0.
-					List<Vector3> v3 = new List<Vector3>();//rect corners
-					v3.Add(oC.renderer.bounds.min);
+					List<Vector3> corners = new List<Vector3>();//rect corners
+					corners.Add(oC.renderer.bounds.min);
 					temp_v3 = oC.renderer.bounds.min; temp_v3.y = oC.renderer.bounds.max.y;
-					v3.Add(temp_v3);
-					v3.Add(oC.renderer.bounds.max);
+					corners.Add(temp_v3);
+					corners.Add(oC.renderer.bounds.max);
 					temp_v3 = oC.renderer.bounds.max; temp_v3.y = oC.renderer.bounds.min.y;
-					v3.Add(temp_v3);
+					corners.Add(temp_v3);
 					float sRadius = (renderer.bounds.size.x)/2;
 					for(i = 0;i < 4;i++)
 					{
-						if((v3[i] - transform.position).magnitude < sRadius)
+						if((corners[i] - transform.position).magnitude < sRadius)
 							return true;
-						if(Math3D.PointToSegmentDistance(transform.position,v3[i],v3[(i+1)%4]) < sRadius)
+						if(Math3D.PointToSegmentDistance(transform.position,corners[i],corners[(i+1)%4]) < sRadius)
 							return true;
 					}
 					return false;
@@ -270,16 +270,16 @@ public class ObjectiveCog : CogBehaviour //cant put forts on this class
 		}
 		case ToolType.ObjectiveRect:
 		{
-			List<Vector3> v3 = new List<Vector3>();//rect corners
-			v3.Add(renderer.bounds.min);
+			List<Vector3> corners = new List<Vector3>();//rect corners
+			corners.Add(renderer.bounds.min);
 			temp_v3 = renderer.bounds.min; temp_v3.y = renderer.bounds.max.y;
-			v3.Add(temp_v3);
-			v3.Add(renderer.bounds.max);
+			corners.Add(temp_v3);
+			corners.Add(renderer.bounds.max);
 			temp_v3 = renderer.bounds.max; temp_v3.y = renderer.bounds.min.y;
-			v3.Add(temp_v3);
+			corners.Add(temp_v3);
 			for(i = 0;i < 4;i++)
 			{
-				if(Math3D.AreLineSegmentsCrossing(pointA,pointB,v3[i],v3[(i+1)%4]))
+				if(Math3D.AreLineSegmentsCrossing(pointA,pointB,corners[i],corners[(i+1)%4]))
 					return true;
 			}
 			return false;

@@ -68,11 +68,11 @@ public class WheelBehaviour : CogBehaviour {
 
 	public static WheelBehaviour Deserialize(ref System.IO.MemoryStream stream) {
 		ToolType t = (ToolType)stream.ReadByte();
-		byte[] t_array = new byte[4];
-		stream.Read(t_array, 0, 4);
-		float x = System.BitConverter.ToSingle(t_array, 0);
-		stream.Read(t_array, 0, 4);
-		float y = System.BitConverter.ToSingle(t_array, 0);
+		byte[] floatBuffer = new byte[4];
+		stream.Read(floatBuffer, 0, 4);
+		float x = System.BitConverter.ToSingle(floatBuffer, 0);
+		stream.Read(floatBuffer, 0, 4);
+		float y = System.BitConverter.ToSingle(floatBuffer, 0);
 		GameObject g = ObjectPoolManager.CreatePooled(SceneManager.ToolPrefabs[(int)t], new Vector3(x, y, 0), Quaternion.identity);
 		return g.GetComponent<WheelBehaviour>();
 	}
