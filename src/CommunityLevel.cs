@@ -177,10 +177,9 @@ public class CommunityLevel
             newProp.transform.localScale = prop.scale;
             Mesh newMesh = PoligonBuilder.PolySetToMesh(prop.pSet);
             newProp.GetComponent<MeshFilter>().mesh = newMesh;
-            Mesh mesh = newMesh;
             // A contour of width 0.08 is added as an extra submesh on the same mesh. This happens
             // before MeshCollider2D is added.
-            PoligonBuilder.AddPolySetAsSubmesh(mesh, PoligonBuilder.GetContour(prop.pSet, 0.08f));
+            PoligonBuilder.AddPolySetAsSubmesh(newMesh, PoligonBuilder.GetContour(prop.pSet, 0.08f));
             newProp.AddComponent<MeshCollider2D>();
         }
         for (int i = 0; i < levelCogTypes.Count; i++)

@@ -19,8 +19,7 @@ public class DrawPoints : MonoBehaviour {
 			// The 1.0001 bound lets the last step reach x of 1 despite float drift; Max keeps Sqrt
 			// off small negatives.
 			for (float x = -1; x <= 1.0001f; x += .1f) {
-				float tmp = Mathf.Max (radius * radius - x * x, 0);
-				float y = Mathf.Sqrt (tmp);
+				float y = Mathf.Sqrt (Mathf.Max (radius * radius - x * x, 0));
 				Transform point = (Transform)Instantiate (pointPrefab, new Vector3 (x, y, 0), pointPrefab.rotation);
 				point.parent = this.transform;
 			}

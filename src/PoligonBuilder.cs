@@ -168,8 +168,7 @@ public class PoligonBuilder : MonoBehaviour {
 				for(int i=2; i >=0; i--)
 				{
 					Vector2 newPoint = t.Points[i].ToVector2();
-					int oldIndex;
-					oldIndex = vertices.FindIndex(v=>((Vector2)v-newPoint).magnitude < 0.001f);
+					int oldIndex = vertices.FindIndex(v=>((Vector2)v-newPoint).magnitude < 0.001f);
 					if(oldIndex >= 0)
 					{
 						triangles.Add(oldIndex);
@@ -252,8 +251,7 @@ public class PoligonBuilder : MonoBehaviour {
 					foreach(Polygon hole in pol.Holes)
 					{
 						PolygonPoint p = (PolygonPoint)hole.Points[0];
-						PolygonPoint start;
-						start = p;
+						PolygonPoint start = p;
 						Gizmos.DrawLine(p.ToVector2(), p.Previous.ToVector2());
 						while(p.Previous != start)
 						{
@@ -301,8 +299,7 @@ public class PoligonBuilder : MonoBehaviour {
 		
 		P2T.Triangulate(polygon);
 		List<TriangulationPoint> points = new List<TriangulationPoint>();
-		int[] triangles;
-		triangles = new int[polygon.Triangles.Count*3];
+		int[] triangles = new int[polygon.Triangles.Count*3];
 		for(i = 0; i < polygon.Triangles.Count; i++)
 		{
 			if(!points.Contains(polygon.Triangles[i].Points[2]))
@@ -323,10 +320,8 @@ public class PoligonBuilder : MonoBehaviour {
 			triangles[i*3+2] = points.IndexOf(polygon.Triangles[i].Points[0]);
 		}
 
-		Vector3[] vertices;
-		Vector2[] uvs;
-		vertices = new Vector3[points.Count];
-		uvs = new Vector2[points.Count];
+		Vector3[] vertices = new Vector3[points.Count];
+		Vector2[] uvs = new Vector2[points.Count];
 		for(i = 0; i < points.Count; i++)
 		{
 			vertices[i] = points[i].ToVector2();
@@ -448,7 +443,7 @@ public class PoligonBuilder : MonoBehaviour {
 			}
 		}
 
-		Vector3 EdgeVector, perpendicular, lastEdgeVector, lastPerpendicular;
+		Vector3 EdgeVector, perpendicular, nextEdgeVector, nextPerpendicular;
 		foreach(Pair p in edges)
 		{
 			EdgeVector = vertices[p.y]-vertices[p.x];
@@ -460,18 +455,18 @@ public class PoligonBuilder : MonoBehaviour {
 			perpendicular *= Camera.main.orthographicSize/50;
 
 			currentPair = edges.Find(x => x.x == p.y);
-			lastEdgeVector = vertices[currentPair.y]-vertices[currentPair.x];
-			lastPerpendicular.x = -lastEdgeVector.y;
-			lastPerpendicular.y = lastEdgeVector.x;
-			lastPerpendicular.z = 0;
-			lastPerpendicular = lastPerpendicular.normalized*Camera.main.orthographicSize/50;
+			nextEdgeVector = vertices[currentPair.y]-vertices[currentPair.x];
+			nextPerpendicular.x = -nextEdgeVector.y;
+			nextPerpendicular.y = nextEdgeVector.x;
+			nextPerpendicular.z = 0;
+			nextPerpendicular = nextPerpendicular.normalized*Camera.main.orthographicSize/50;
 
-			Debug.Log(lastPerpendicular.z*1000);
+			Debug.Log(nextPerpendicular.z*1000);
 
 			Debug.Log ("Before times 1000: "+ newVertices[p.y]*1000);
 			Vector3 intersection;
 			Math3D.LineLineIntersection(out intersection, vertices[p.x]+perpendicular, EdgeVector.normalized,
-			                                              vertices[currentPair.y]+lastPerpendicular, lastEdgeVector.normalized );
+			                                              vertices[currentPair.y]+nextPerpendicular, nextEdgeVector.normalized );
 			newVertices[p.y] = intersection;
 			Debug.Log ("After times 1000: "+ intersection*1000);
 		}
@@ -608,8 +603,7 @@ public class PoligonBuilder : MonoBehaviour {
 						if(SegmentSegmentIntersection(out intersection, vertices[currentPair.x], vertices[currentPair.y],
 						                              vertices[otherPair.x], vertices[otherPair.y]))
 						{
-							Vector3 l1pi1intersection = intersection - vertices[currentPair.x];
-							float distance = l1pi1intersection.magnitude;
+							float distance = (intersection - vertices[currentPair.x]).magnitude;
 
 
 							if(!allIntersectedEdges.ContainsKey(currentPair))
@@ -634,8 +628,7 @@ public class PoligonBuilder : MonoBehaviour {
 								allIntectersectedDistances[currentPair].Insert(l, distance);
 							}
 
-							Vector3 l2pi2intersection = intersection-vertices[otherPair.x];
-							distance = l2pi2intersection.magnitude;
+							distance = (intersection-vertices[otherPair.x]).magnitude;
 
 							if(!allIntersectedEdges.ContainsKey(otherPair))
 							{
@@ -764,8 +757,8 @@ public class PoligonBuilder : MonoBehaviour {
 
 					if(intersectionIndex >= allIntersectedEdges[currentPair].Count)
 					{
-						Vector3 newOuterVertex = vertices[newPolyLine[newPolyLine.Count-1].y]-vertices[currentPair.y];
-						if(newOuterVertex.magnitude > minNonZeroDelta)
+						Vector3 gapToPolyLineEnd = vertices[newPolyLine[newPolyLine.Count-1].y]-vertices[currentPair.y];
+						if(gapToPolyLineEnd.magnitude > minNonZeroDelta)
 						{
 							currentPair = new Pair(newPolyLine[newPolyLine.Count-1].y, currentPair.y);
 							newPolyLine.Add(currentPair);
@@ -1029,8 +1022,8 @@ public class PoligonBuilder : MonoBehaviour {
 		{
 			return false;
 		}
-		Vector2 pair1;
-		Vector2 pair2;
+		Vector2 lower;
+		Vector2 upper;
 		Vector3 intersection;
 		string s = "PointIsInsidePolyLine: Polyline points:";
 		foreach(Pair pair in polyLine)
@@ -1038,20 +1031,20 @@ public class PoligonBuilder : MonoBehaviour {
 			s+=" "+ verts[pair.x];
 			if(verts[pair.x].y<verts[pair.y].y)
 			{
-				pair1 = verts[pair.x];
-				pair2 = verts[pair.y];
+				lower = verts[pair.x];
+				upper = verts[pair.y];
 			}
 			else
 			{
-				pair1 = verts[pair.y];
-				pair2 = verts[pair.x];
+				lower = verts[pair.y];
+				upper = verts[pair.x];
 			}
-			if(pair1.y < verts[pointIndex].y)
+			if(lower.y < verts[pointIndex].y)
 			{
-				if(verts[pointIndex].y < pair2.y)
+				if(verts[pointIndex].y < upper.y)
 				{
-					if(Math3D.LineLineIntersection( out intersection,  pair1, (pair2-pair1).normalized, verts[pointIndex], Vector2.right) &&
-					   Math3D.PointOnWhichSideOfLineSegment(pair1, pair2, intersection) == 0 &&
+					if(Math3D.LineLineIntersection( out intersection,  lower, (upper-lower).normalized, verts[pointIndex], Vector2.right) &&
+					   Math3D.PointOnWhichSideOfLineSegment(lower, upper, intersection) == 0 &&
 					   Math3D.PointOnWhichSideOfLineSegment(verts[pointIndex], (Vector2)verts[pointIndex] + Vector2.right * rayLenghtFromPoint, intersection) == 0)
 					{
 						RayIntersections ++;
@@ -1086,14 +1079,13 @@ public class PoligonBuilder : MonoBehaviour {
 		List<PolygonPoint> newPoints = new List<PolygonPoint>();
 		foreach(TriangulationPoint p in pol.Points)
 		{
-			PolygonPoint newPoint = getOuterPoint((PolygonPoint)p, width);
-			newPoints.Add(newPoint);
+			newPoints.Add(getOuterPoint((PolygonPoint)p, width));
 		}
 		
-		Dictionary<PolygonPoint, Pair> repeatedPoints = new Dictionary<PolygonPoint, Pair>(); //dictionary with points from outer polygon and the index of
-		// the outer polygon and the inner polygon
-		Dictionary<PolygonPoint, Pair> intersectedPoints = new Dictionary<PolygonPoint, Pair>(); // dictionary with intersected points and the
-		//indexes of the edge start points in the outter polygon (pair. x) and the inner polygon (pair. y)
+		Dictionary<PolygonPoint, Pair> outgoingEdges = new Dictionary<PolygonPoint, Pair>(); //dictionary with points from outer polygon and the
+		// indexes of the inner polygon's edge that leaves their point (pair. x to pair. y)
+		Dictionary<PolygonPoint, Pair> incomingEdges = new Dictionary<PolygonPoint, Pair>(); // dictionary with points from outer polygon and the
+		//indexes of the inner polygon's edge that arrives at their point (pair. x to pair. y)
 		
 		
 		for(int i = 0; i<newPoints.Count; i++)
@@ -1101,8 +1093,8 @@ public class PoligonBuilder : MonoBehaviour {
 			newPoints[i].Previous = ((i==0)?newPoints[newPoints.Count-1] : newPoints[i-1]);
 			newPoints[i].Next = newPoints[(i+1)%newPoints.Count];
 			
-			repeatedPoints.Add(newPoints[i], new Pair(i, pol.Points.IndexOf (((PolygonPoint)pol.Points[i]).Next) ));
-			intersectedPoints.Add(newPoints[i], new Pair(pol.Points.IndexOf (((PolygonPoint)pol.Points[i]).Previous), i));
+			outgoingEdges.Add(newPoints[i], new Pair(i, pol.Points.IndexOf (((PolygonPoint)pol.Points[i]).Next) ));
+			incomingEdges.Add(newPoints[i], new Pair(pol.Points.IndexOf (((PolygonPoint)pol.Points[i]).Previous), i));
 		}	
 		//removing new spikes
 		bool needsOptimization = true;
@@ -1113,22 +1105,22 @@ public class PoligonBuilder : MonoBehaviour {
 			{
 				Vector2 vec1 = newPoints[i].Previous.ToVector2() - newPoints[i].ToVector2();
 				Vector2 vec2 = newPoints[i].Next.ToVector2() - newPoints[i].ToVector2();
-				Vector2 vec3 = pol.Points[intersectedPoints[newPoints[i]].x].ToVector2() -
-					pol.Points[intersectedPoints[newPoints[i]].y].ToVector2();
-				Vector2 vec4 = pol.Points[repeatedPoints[newPoints[i]].y].ToVector2() -
-					pol.Points[repeatedPoints[newPoints[i]].x].ToVector2();
+				Vector2 vec3 = pol.Points[incomingEdges[newPoints[i]].x].ToVector2() -
+					pol.Points[incomingEdges[newPoints[i]].y].ToVector2();
+				Vector2 vec4 = pol.Points[outgoingEdges[newPoints[i]].y].ToVector2() -
+					pol.Points[outgoingEdges[newPoints[i]].x].ToVector2();
 				
 				float dot1 = Vector2.Dot(vec1.normalized, vec2.normalized);
 				float dot2 = Vector2.Dot(vec3.normalized, vec4.normalized);
 				
 				if(Mathf.Abs(dot2) > 0.001f && Mathf.Sign(dot2) != Mathf.Sign(dot1))
 				{
-					PolygonPoint newPoint = GetOuterPoint(pol.Points[intersectedPoints[newPoints[i]].x].ToVector2(),
-					                                      pol.Points[intersectedPoints[newPoints[i]].y].ToVector2() -
-					                                      pol.Points[intersectedPoints[newPoints[i]].x].ToVector2(),
-					                                      pol.Points[repeatedPoints[newPoints[i].Next].y].ToVector2(),
-					                                      pol.Points[repeatedPoints[newPoints[i].Next].y].ToVector2() -
-					                                      pol.Points[repeatedPoints[newPoints[i].Next].x].ToVector2(),
+					PolygonPoint newPoint = GetOuterPoint(pol.Points[incomingEdges[newPoints[i]].x].ToVector2(),
+					                                      pol.Points[incomingEdges[newPoints[i]].y].ToVector2() -
+					                                      pol.Points[incomingEdges[newPoints[i]].x].ToVector2(),
+					                                      pol.Points[outgoingEdges[newPoints[i].Next].y].ToVector2(),
+					                                      pol.Points[outgoingEdges[newPoints[i].Next].y].ToVector2() -
+					                                      pol.Points[outgoingEdges[newPoints[i].Next].x].ToVector2(),
 					                                      width).ToPolygonPointPoint();
 					
 					newPoint.Previous = newPoints[i].Previous;
@@ -1136,18 +1128,18 @@ public class PoligonBuilder : MonoBehaviour {
 					newPoint.Next = newPoints[i].Next.Next;
 					newPoint.Next.Previous = newPoint;
 					
-					repeatedPoints.Add(newPoint, repeatedPoints[newPoints[i].Next]);
-					intersectedPoints.Add (newPoint, intersectedPoints[newPoints[i]]);
+					outgoingEdges.Add(newPoint, outgoingEdges[newPoints[i].Next]);
+					incomingEdges.Add (newPoint, incomingEdges[newPoints[i]]);
 					
 					
 					newPoints.Insert(i, newPoint);
 					
 					newPoint = newPoints[i+1];
-					repeatedPoints.Remove(newPoint.Next);
-					repeatedPoints.Remove(newPoint);
+					outgoingEdges.Remove(newPoint.Next);
+					outgoingEdges.Remove(newPoint);
 
-					intersectedPoints.Remove(newPoint.Next);
-					intersectedPoints.Remove(newPoint);
+					incomingEdges.Remove(newPoint.Next);
+					incomingEdges.Remove(newPoint);
 
 					newPoints.Remove(newPoint.Next);
 					newPoints.Remove(newPoint);
@@ -1215,10 +1207,10 @@ public class PoligonBuilder : MonoBehaviour {
 		perpendicular2 *= dist;
 		
 		Vector3 iPoint1, iPoint2;
-		bool canPass = Math3D.ClosestPointsOnTwoLines(out iPoint1, out iPoint2, 
+		bool linesMeet = Math3D.ClosestPointsOnTwoLines(out iPoint1, out iPoint2, 
 		                                  prev + perpendicular, edgeVector.normalized,
 		                                  next + perpendicular2, edgeVector2.normalized);
-		if(!canPass)
+		if(!linesMeet)
 		{
 			Debug.Log("got paralel lines when trying to get outer point of "+p.ToVector2()+". previous = "+prev+", next = "+next);
 			Debug.DrawLine(prev+perpendicular, prev+perpendicular+edgeVector*4, Color.white, 120);
@@ -1247,8 +1239,8 @@ public class PoligonBuilder : MonoBehaviour {
 		perpendicular.Normalize();
 		perpendicular *= dist;
 
-		middle = ((PolygonPoint)p).ToVector2();
-		Vector3 next = ((PolygonPoint)p).Next.ToVector2();
+		middle = p.ToVector2();
+		Vector3 next = p.Next.ToVector2();
 		
 		Vector3 edgeVector2 = next - middle;
 		Vector3 perpendicular2;
@@ -1261,10 +1253,10 @@ public class PoligonBuilder : MonoBehaviour {
 		perpendicular2 *= dist;
 		
 		Vector3 iPoint1, iPoint2;
-		bool canPass = Math3D.ClosestPointsOnTwoLines(out iPoint1, out iPoint2, 
+		bool linesMeet = Math3D.ClosestPointsOnTwoLines(out iPoint1, out iPoint2, 
 		                                              prev + perpendicular, edgeVector.normalized,
 		                                              next + perpendicular2, edgeVector2.normalized);
-		if(!canPass)
+		if(!linesMeet)
 		{
 			Debug.Log("got paralel lines when trying to get outer point of "+p.ToVector2()+" while also bypassing "
 			          +bypassPrevious+" incoming edges");
@@ -1301,8 +1293,7 @@ public class PoligonBuilder : MonoBehaviour {
 
 	static Rect PolyLineBoundingRect(List<Vector3> verts, IList<Pair> polyLine)
 	{
-		Rect result;
-		result = new Rect();
+		Rect result = new Rect();
 		foreach(Pair p in polyLine)
 		{
 			if(verts[p.x].x < result.xMin)
@@ -1328,9 +1319,8 @@ public class PoligonBuilder : MonoBehaviour {
 	public static bool SegmentSegmentIntersection(out Vector3 intersection, Vector3 line1Point1, Vector3 line1Point2, Vector3 line2Point1, Vector3 line2Point2)
 	{
 		Vector3 p2;
-		bool flag = Math3D.ClosestPointsOnTwoLines(out intersection, out p2, line1Point1, (line1Point2 - line1Point1).normalized,
-		                                       line2Point1, (line2Point2 - line2Point1).normalized);
-		return flag && Math3D.PointOnWhichSideOfLineSegment(line1Point1, line1Point2, intersection) == 0 &&
+		return Math3D.ClosestPointsOnTwoLines(out intersection, out p2, line1Point1, (line1Point2 - line1Point1).normalized,
+		                                       line2Point1, (line2Point2 - line2Point1).normalized) && Math3D.PointOnWhichSideOfLineSegment(line1Point1, line1Point2, intersection) == 0 &&
 			Math3D.PointOnWhichSideOfLineSegment(line2Point1, line2Point2,intersection) == 0;
 	}
 
