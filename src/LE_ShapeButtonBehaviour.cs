@@ -8,8 +8,8 @@ public class LE_ShapeButtonBehaviour : MonoBehaviour {
 	public string meshName;
 
 	public void SpawnProp() {
-		int propInt = LevelEditorManager.Instance.shapeMeshes.FindIndex(x => x.name == meshName);
+		int shapeIndex = LevelEditorManager.Instance.shapeMeshes.FindIndex(x => x.name == meshName);
 
-		LevelEditorManager.Instance.NewPropBrush(propInt);
+		LevelEditorManager.Instance.NewPropBrush(shapeIndex);
 	}
 }

@@ -204,7 +204,7 @@ public class ShapeEditorManager : MonoBehaviour
 		}
 		else if (startedRescale) 
 		{
-			auxV3 = new Vector3(brushScale.x * (float)(1 + scaleDelta.x / origSize.x), brushScale.y * (float)(1 + scaleDelta.y / origSize.y), 1.0f);
+			auxV3 = new Vector3(brushScale.x * (1 + scaleDelta.x / origSize.x), brushScale.y * (1 + scaleDelta.y / origSize.y), 1.0f);
 			
 			if (brush.transform.localScale != auxV3)
 			{
@@ -371,16 +371,16 @@ public class ShapeEditorManager : MonoBehaviour
 	
 	public void SaveShape()
 	{
-		CombineInstance[] awCi = new CombineInstance[shapeComponenets.Count];
+		CombineInstance[] combineInstances = new CombineInstance[shapeComponenets.Count];
 		
 		for(i = 0; i < shapeComponenets.Count; i++)
 		{
-			awCi[i].mesh = shapeComponenets[i].GetComponent<MeshFilter>().sharedMesh;
-			awCi[i].transform = shapeComponenets[i].transform.localToWorldMatrix;
+			combineInstances[i].mesh = shapeComponenets[i].GetComponent<MeshFilter>().sharedMesh;
+			combineInstances[i].transform = shapeComponenets[i].transform.localToWorldMatrix;
 		}
 		
 		Mesh combinedMesh = new Mesh();
-		combinedMesh.CombineMeshes(awCi);
+		combinedMesh.CombineMeshes(combineInstances);
 		
 		PolygonSet simplePoly = PoligonBuilder.Mesh2PolySet(combinedMesh);
 		combinedMesh = PoligonBuilder.PolySetToMesh(simplePoly);
@@ -425,21 +425,19 @@ public class ShapeEditorManager : MonoBehaviour
 		
 		using ( FileStream fs = new FileStream(shapeThmbnailFolder + "/" + shapeName, FileMode.OpenOrCreate, FileAccess.Write) )
 		{
-			byte[] pngImage;
+			byte[] jpg;
 			
 			RenderTexture previousTexture = RenderTexture.active;
 			RenderTexture.active = generatedTexture;
-			int width = generatedTexture.width;
-			int height = generatedTexture.height;
-			Texture2D png = new Texture2D(width, height);
-			png.ReadPixels(new Rect(0, 0, png.width, png.height), 0, 0);
-			png.Apply();
+			Texture2D shot = new Texture2D(generatedTexture.width, generatedTexture.height);
+			shot.ReadPixels(new Rect(0, 0, shot.width, shot.height), 0, 0);
+			shot.Apply();
 
 			RenderTexture.active = previousTexture;
 
-			pngImage = png.EncodeToJPG();
-			Destroy(png);
-			fs.Write(pngImage, 0, pngImage.Length);
+			jpg = shot.EncodeToJPG();
+			Destroy(shot);
+			fs.Write(jpg, 0, jpg.Length);
 			fs.Close();
 		}
 	}
@@ -580,16 +578,16 @@ public class ShapeEditorManager : MonoBehaviour
         }
     }
 
-	public void NewBrushStroke(int toolId)
+	public void NewBrushStroke(int blockID)
 	{
         brush = ObjectPoolManager.CreatePooled(meshHolderPrefab, Vector3.zero, Quaternion.identity);
         brush.layer = 10;
-		brush.GetComponent<MeshFilter>().mesh = buildingBlocks[toolId];
+		brush.GetComponent<MeshFilter>().mesh = buildingBlocks[blockID];
 		brush.transform.localScale = Vector3.one;
 		brush.transform.parent = comboHolder.transform;
 		
 		shapeComponenets.Add(brush);
-        componendBlockIDs.Add(toolId);
+        componendBlockIDs.Add(blockID);
 		ActivateContour(shapeComponenets.Count - 1);
 
         if (onCompListChanged != null)
@@ -633,11 +631,11 @@ public class ShapeEditorManager : MonoBehaviour
 		GUILayout.BeginHorizontal();
 		GUILayout.BeginVertical();
 		shapeListPos = GUILayout.BeginScrollView(shapeListPos);
-		foreach(Mesh achtung in buildingBlocks)
+		foreach(Mesh block in buildingBlocks)
 		{
-			if(GUILayout.Button(achtung.name, GUI.skin.label))
+			if(GUILayout.Button(block.name, GUI.skin.label))
 			{
-				shapeName = achtung.name;
+				shapeName = block.name;
 			}
 		}
 		GUILayout.EndScrollView();
