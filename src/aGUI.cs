@@ -153,7 +153,7 @@ public class aGUI {
 		}
 			
 		bool hasBounds = obj.renderer != null;
-		bool trueHasBounds = false;
+		bool childHasBounds = false;
 		
 		if (hasBounds) {
 			bounds = obj.renderer.bounds;
@@ -161,8 +161,8 @@ public class aGUI {
 		
 		Bounds childBounds;
 		for (int c = 0; c < obj.transform.childCount; c++) {
-			childBounds = GetHierachyBounds(obj.transform.GetChild(c).gameObject, ref trueHasBounds);
-			if(trueHasBounds)
+			childBounds = GetHierachyBounds(obj.transform.GetChild(c).gameObject, ref childHasBounds);
+			if(childHasBounds)
 			{
 				if (hasBounds) {
 					bounds.Encapsulate(childBounds.min);
@@ -181,13 +181,13 @@ public class aGUI {
 	public static bool BoundsBasedButton(Camera myCamera, Bounds bounds) {
 		bool value;
 		
-		Vector2 screenPosition_1 = myCamera.WorldToScreenPoint(bounds.min);
-		Vector2 screenPosition_2 = myCamera.WorldToScreenPoint(bounds.max);
+		Vector2 screenMin = myCamera.WorldToScreenPoint(bounds.min);
+		Vector2 screenMax = myCamera.WorldToScreenPoint(bounds.max);
 		
-		float width = screenPosition_2.x - screenPosition_1.x;
-		float height = screenPosition_2.y - screenPosition_1.y;
+		float width = screenMax.x - screenMin.x;
+		float height = screenMax.y - screenMin.y;
 		
-		Rect tmpRect = new Rect(screenPosition_1.x, Screen.height - screenPosition_2.y, width, height);
+		Rect tmpRect = new Rect(screenMin.x, Screen.height - screenMax.y, width, height);
 		
 		value = GoodButton(tmpRect, string.Empty);
 		if(value && SceneManager.Instance != null &&  SceneManager.Settings.SoundEnabled && clickClip != null) {
@@ -199,13 +199,13 @@ public class aGUI {
 	}
 	
 	public static string BoundsBasedTextField(string oldString, Camera myCamera, Bounds bounds) {
-		Vector2 screenPosition_1 = myCamera.WorldToScreenPoint(bounds.min);
-		Vector2 screenPosition_2 = myCamera.WorldToScreenPoint(bounds.max);
+		Vector2 screenMin = myCamera.WorldToScreenPoint(bounds.min);
+		Vector2 screenMax = myCamera.WorldToScreenPoint(bounds.max);
 		
-		float width = screenPosition_2.x - screenPosition_1.x;
-		float height = screenPosition_2.y - screenPosition_1.y;
+		float width = screenMax.x - screenMin.x;
+		float height = screenMax.y - screenMin.y;
 		
-		Rect tmpRect = new Rect(screenPosition_1.x, Screen.height - screenPosition_2.y, width, height);
+		Rect tmpRect = new Rect(screenMin.x, Screen.height - screenMax.y, width, height);
 		
 		string ret;
 		

@@ -73,7 +73,7 @@ public class aGUIHorizontalButtonBar : MonoBehaviour {
 		
 		auxV3 = pannelStartPos;
 		
-		auxV3.x += ((currentMousePos- dragStart).x/(float) Screen.width) * (float) GUICam.orthographicSize * GUICam.aspect * 2f;  
+		auxV3.x += ((currentMousePos- dragStart).x/(float) Screen.width) * GUICam.orthographicSize * GUICam.aspect * 2f;  
 		
 		transform.position = auxV3;
 	}
