@@ -87,7 +87,8 @@ public class CommunityTests : IClassFixture<CommunityServerFixture>
 	}
 	// The fetch is over and PopulateComunityLevels (a button a frame) has made every row's button.
 	static bool Populated { get { return !aPopupNotification.Active && Listed > 0 && Listed == int.Parse(Get("Th4_CLevelListManager.levelList.Count")); } }
-	static void Fetched() { Until(() => Populated); }
+	// One frame more lets that coroutine end, so a fetch started next can't meet it still adding rows.
+	static void Fetched() { Until(() => Populated); Play.Do("frames 1"); }
 	static string Answer() { Until(() => Popup.StartsWith("Server")); return Popup; }
 	const string Rated = "Server succesfully recorded you rating for this level", Stored = "Server processed level succesfully";
 
@@ -160,7 +161,8 @@ public class CommunityTests : IClassFixture<CommunityServerFixture>
 		Fetched();
 		Assert.Equal(new[] { c, b }, Names);
 		Play.Do("set Th4_CLevelListManager.scrollRect.verticalScrollbar.value 0.1");
-		Until(() => Listed > 2 && Populated);
+		Until(() => Listed > 2);
+		Fetched();
 		Assert.Equal(new[] { c, b, a }, Names.Take(3));
 		Assert.Equal("64 256", Get(List + "[0].myImage.sprite.texture.width") + " " + Get(List + "[1].myImage.sprite.texture.width"));
 		Assert.Equal("2.67 5", Get(List + "[1].ratingText.text") + " " + Get(List + "[2].ratingText.text"));
